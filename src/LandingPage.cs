@@ -140,6 +140,8 @@ public class LandingPage : MonoBehaviour
 		}
 		//deserialize the owned books saved file;
 		HelperClass.DeSerializeOwedBooks();	
+		if(PlayerPrefs.GetString("AppUpdated")!="true")
+			StartCoroutine(UpdateApp());
 		// Covers are only loaded when no restore is running.
 		if(!restoring)
 		{

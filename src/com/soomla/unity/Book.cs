@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using ArabicSupport;
+using UnityArabicSupport;
 
 namespace com.soomla.unity
 {
@@ -37,6 +37,11 @@ namespace com.soomla.unity
 		public float progress = 0f;
 		public string progressText = string.Empty;
 		public bool isdownloading = false;
+
+		public string CoverUrl
+		{
+			get { return "http://covers.storyapp.example/Store/covers/" + SpriteName + ".png"; }
+		}
 		
 		// Update is called once per frame
 		void Update () {

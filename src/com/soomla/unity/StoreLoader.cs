@@ -846,6 +846,8 @@ namespace com.soomla.unity
             yield return StartCoroutine(DownloadTexture());
             if (!isrestore)
                 yield return StartCoroutine(CheckDownloading());
+            else
+                StartCoroutine(RestoringData());
         }
 
         private IEnumerator DownloadTexture()
