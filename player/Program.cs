@@ -98,7 +98,8 @@ public static class Player
 		if (anim != null && anim.CurrentClip != null) sb.Append(" clip=" + anim.CurrentClip.name + (anim.Playing ? " playing" : " stopped"));
 		else if (sprite != null) sb.Append(" sprite=" + sprite.CurrentSpriteName);
 		if (g.renderer != null) sb.Append(g.renderer.enabled ? " renderer=on" : " renderer=off");
-		if (g.audio != null && g.audio.isPlaying) sb.Append(" audio=" + g.audio.clip.name);
+		foreach (AudioSource a in g.GetComponents<AudioSource>()) if (a.isPlaying) sb.Append(" audio=" + a.clip.name);
+		if (g.camera != null) sb.Append(" background=" + g.camera.backgroundColor);
 		GUIText text = g.GetComponent<GUIText>();
 		if (text != null) sb.Append(" text=\"" + text.text + "\"");
 		string behaviours = string.Join(",", g.GetComponents<MonoBehaviour>().Select(c => c.GetType().Name).Where(n => !n.StartsWith("tk2d")));

@@ -111,9 +111,15 @@ namespace com.soomla.unity
 	{
 		internal static Dictionary<string, VirtualItem> Items = new Dictionary<string, VirtualItem>();
 		internal static bool Open;
+		static string storedFor;
 
+		// As the library does, the items stored by the device's first initialization are kept until the
+		// assets' version changes (StoreLoader initializes again with an empty list once its books are loaded).
 		public static void Initialize(IStoreAssets assets)
 		{
+			string key = Application.persistentDataPath + "#" + assets.GetVersion();
+			if (key == storedFor) return;
+			storedFor = key;
 			Items = new Dictionary<string, VirtualItem>();
 			IEnumerable<VirtualItem> all = assets.GetCurrencies().Cast<VirtualItem>().Concat(assets.GetGoods())
 				.Concat(assets.GetCurrencyPacks()).Concat(assets.GetNonConsumableItems());

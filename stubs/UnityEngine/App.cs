@@ -40,7 +40,9 @@ namespace UnityEngine
 			}
 			set { dataPath = value; }
 		}
-		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		// The device's network when the player starts: env UNITY_NETWORK (wifi, carrier or none), default wifi.
+		public static NetworkReachability internetReachability = Environment.GetEnvironmentVariable("UNITY_NETWORK") == "none" ? NetworkReachability.NotReachable
+			: Environment.GetEnvironmentVariable("UNITY_NETWORK") == "carrier" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string loadedLevelName { get; internal set; }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static readonly List<string> OpenedURLs = new List<string>();

@@ -172,6 +172,7 @@ namespace UnityEngine
 		internal MonoBehaviour owner;
 		internal object waitingOn;
 		internal bool done;
+		internal int frame;
 	}
 
 	public class YieldInstruction { }
@@ -191,7 +192,8 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string method, object value)
 		{
 			object r = Engine.Invoke(this, method, value, false);
-			if (r == null) throw new MissingMethodException(GetType().Name, method);
+			// As in the engine, a missing method is an error in the log, not an exception.
+			if (r == null) { Debug.LogError("Coroutine '" + method + "' couldn't be started!"); return null; }
 			return r as Coroutine;
 		}
 		public void StopCoroutine(string method) { Engine.StopCoroutines(this, method); }

@@ -79,7 +79,7 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines.ToList()) if (!c.done) Resume(c, false);
 			coroutines.RemoveAll(c => c.done);
 			GUI.BeginFrame();
-			foreach (MonoBehaviour b in Behaviours()) if (b.started && Runs(b)) Call(b, "OnGUI");
+			foreach (MonoBehaviour b in Behaviours()) if (b.started && Runs(b) && Methods(b.GetType(), "OnGUI").Length > 0) { GUI.BeginCall(); Call(b, "OnGUI"); }
 			GUI.EndFrame();
 			foreach (var d in pendingDestroy.ToList())
 				if (d.Value <= Time.time) { pendingDestroy.Remove(d); DestroyNow(d.Key); }
@@ -177,8 +177,10 @@ namespace UnityEngine
 		static void Resume(Coroutine c, bool first)
 		{
 			if (c.owner == null || c.owner.go == null || c.owner.go.destroyed) { c.done = true; return; }
-			if (!first && !Ready(c.waitingOn)) return;
+			// A step waits at least until the next frame, as in the engine.
+			if (!first && (c.frame == Time.frameCount || !Ready(c.waitingOn))) return;
 			c.waitingOn = null;
+			c.frame = Time.frameCount;
 			bool more = false;
 			try { more = c.routine.MoveNext(); }
 			catch (Exception e) { Debug.LogException(e); }

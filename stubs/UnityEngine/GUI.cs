@@ -121,6 +121,12 @@ namespace UnityEngine
 		{
 			current = new List<Item>();
 			clickTaken = false;
+			BeginCall();
+		}
+
+		// As in the engine, each behaviour's OnGUI starts with the default skin, matrix and colour.
+		internal static void BeginCall()
+		{
 			matrix = Matrix4x4.identity;
 			color = new Color(1, 1, 1, 1);
 			skinSet = null;

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		// key -> (type: s string, f float, i int; value)
+		// key -> (type: s string, f float; value)
 		static Dictionary<string, KeyValuePair<char, string>> prefs;
 
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt"); } }
@@ -48,12 +48,8 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, 's', value ?? ""); }
 		public static float GetFloat(string key) { string v = Get(key, 'f'); return v == null ? 0 : float.Parse(v, CultureInfo.InvariantCulture); }
 		public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture)); }
-		public static int GetInt(string key) { string v = Get(key, 'i'); return v == null ? 0 : int.Parse(v, CultureInfo.InvariantCulture); }
-		public static void SetInt(string key, int value) { Set(key, 'i', value.ToString(CultureInfo.InvariantCulture)); }
-		public static bool HasKey(string key) { return Data.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Data.Remove(key)) Save(); }
 
-		public static void Save()
+		static void Save()
 		{
 			List<string> lines = new List<string>();
 			foreach (KeyValuePair<string, KeyValuePair<char, string>> e in Data)

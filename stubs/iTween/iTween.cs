@@ -150,7 +150,8 @@ public class iTween : MonoBehaviour
 		if (delay > 0) { delay -= Time.deltaTime; return; }
 		if (!started) { started = true; Begin(); }
 		elapsed += Time.deltaTime;
-		float p = time > 0 ? Mathf.Clamp01(elapsed / time) : 1;
+		// Ends on the frame its time is up, as a WaitForSeconds of the same length does (float sums drift).
+		float p = time > 0 && elapsed < time - 1e-4f ? Mathf.Clamp01(elapsed / time) : 1;
 		if (kind == "shakeposition" || kind == "shakescale")
 		{
 			// Random offsets within the amount, shrinking to nothing; it ends where it started.
