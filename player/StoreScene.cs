@@ -84,7 +84,7 @@ public static class StoreScene
 		store.LoadingPagePrefab = Prefab(page);
 
 		GameObject coins = new GameObject("CoinPage") { tag = "CoinPage" };
-		Sprite<tk2dSprite>("back", coins.transform, -17, 10, 3, 2, "back");
+		Sprite<tk2dSprite>("back", coins.transform, -17, -10, 3, 2, "back");
 		string[] packs = { "StackOfCoins", "BagOfCoins", "ChestOfCoins", "PileOfCoins" };
 		for (int i = 0; i < packs.Length; i++) Sprite<tk2dSprite>(packs[i], coins.transform, -12 + 8 * i, -2, 6, 6, packs[i]);
 		Empty("CoinPageText", coins.transform, 0.5f, 0.9f).AddComponent<GUIText>().tag = "CoinPageText";

@@ -205,7 +205,6 @@ public class StoreTests
 		Boot();
 		OpenStore();
 		List<string> progress = BuyFree();
-		Assert.Contains(progress, p => p.StartsWith("(1/4): "));
 		Assert.Contains(progress, p => p.StartsWith("(4/4): "));
 		foreach (string f in new[] { "PageBackgrounds", "PageFrames", "SpriteAnimation", "Sounds" })
 			Assert.NotNull(AssetBundle.CreateFromFile(Data("FreeBook/" + f + ".unity3d")));

@@ -169,12 +169,17 @@ namespace UnityEngine
 		static bool Clicked(Rect r)
 		{
 			if (clickTaken || !Input.GetMouseButtonUp(0)) return false;
-			Vector3 m = Input.mousePosition;
-			Vector3 p = matrix.inverse.MultiplyPoint3x4(new Vector3(m.x, Screen.height - m.y, 0));
-			Vector2 q = new Vector2(p.x, p.y);
-			if (!clip.Contains(q) || !Shift(r).Contains(q)) return false;
+			// As in the engine, the press and the release both lie in the button.
+			if (!Inside(r, Input.mousePosition) || !Inside(r, Input.pressPosition)) return false;
 			clickTaken = true;
 			return true;
+		}
+
+		static bool Inside(Rect r, Vector2 m)
+		{
+			Vector3 p = matrix.inverse.MultiplyPoint3x4(new Vector3(m.x, Screen.height - m.y, 0));
+			Vector2 q = new Vector2(p.x, p.y);
+			return clip.Contains(q) && Shift(r).Contains(q);
 		}
 
 		public static bool Button(Rect position, Texture image)

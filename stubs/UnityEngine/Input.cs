@@ -19,6 +19,7 @@ namespace UnityEngine
 		static readonly Queue<Touch[]> queued = new Queue<Touch[]>();
 		static Touch[] current = new Touch[0];
 		static Vector2 mouse;
+		internal static Vector2 pressPosition;
 
 		public static Touch[] touches { get { return current; } }
 		public static int touchCount { get { return current.Length; } }
@@ -53,6 +54,7 @@ namespace UnityEngine
 		{
 			current = queued.Count > 0 ? queued.Dequeue() : new Touch[0];
 			if (current.Length > 0) mouse = current[0].position;
+			if (GetMouseButtonDown(0)) pressPosition = mouse;
 		}
 		internal static void EndFrame() { }
 		internal static void ResetState() { queued.Clear(); current = new Touch[0]; mouse = Vector2.zero; }
