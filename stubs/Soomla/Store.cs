@@ -100,11 +100,9 @@ namespace com.soomla.unity
 	{
 		public static event Action<PurchasableVirtualItem> OnItemPurchased;
 		public static event Action<VirtualCurrency, int, int> OnCurrencyBalanceChanged;
-		public static event Action<PurchasableVirtualItem> OnMarketPurchaseCancelled;
 
 		internal static void ItemPurchased(PurchasableVirtualItem item) { if (OnItemPurchased != null) OnItemPurchased(item); }
 		internal static void CurrencyBalanceChanged(VirtualCurrency c, int balance, int added) { if (OnCurrencyBalanceChanged != null) OnCurrencyBalanceChanged(c, balance, added); }
-		internal static void MarketPurchaseCancelled(PurchasableVirtualItem item) { if (OnMarketPurchaseCancelled != null) OnMarketPurchaseCancelled(item); }
 	}
 
 	public static class StoreController
@@ -191,10 +189,7 @@ namespace com.soomla.unity
 				Add(withItem.ItemId, -withItem.Amount);
 			}
 			else if (!StoreController.Open || !AppStore.Purchase(((PurchaseWithMarket)item.PurchaseType).MarketItem))
-			{
-				Events.MarketPurchaseCancelled(item);
 				return;
-			}
 			GiveItem(itemId, 1);
 			Events.ItemPurchased(item);
 		}

@@ -10,7 +10,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float timeScale = 1;
 		public static int frameCount { get; private set; }
-		public static float realtimeSinceStartup { get { return time; } }
 		internal static void Advance() { frameCount++; deltaTime = Engine.FrameTime * timeScale; time += deltaTime; }
 		internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; timeScale = 1; }
 	}
@@ -19,13 +18,11 @@ namespace UnityEngine
 	{
 		public static bool Quiet = Environment.GetEnvironmentVariable("UNITY_QUIET") == "1";
 		public static void Log(object message) { if (!Quiet) Console.Error.WriteLine("[Log] " + message); }
-		public static void LogWarning(object message) { if (!Quiet) Console.Error.WriteLine("[Warning] " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("[Error] " + message); }
 		public static void LogException(Exception e) { Console.Error.WriteLine("[Exception] " + e); }
 	}
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { Android }
 
 	public static class Application
 	{
@@ -44,7 +41,6 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability = Environment.GetEnvironmentVariable("UNITY_NETWORK") == "none" ? NetworkReachability.NotReachable
 			: Environment.GetEnvironmentVariable("UNITY_NETWORK") == "carrier" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string loadedLevelName { get; internal set; }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static readonly List<string> OpenedURLs = new List<string>();
 		public static void LoadLevel(string name) { Engine.RequestLevel(name); }
 		public static void OpenURL(string url) { OpenedURLs.Add(url); Console.WriteLine("OpenURL " + url); }
@@ -60,7 +56,7 @@ namespace UnityEngine
 		public static int height { get { return 800; } }
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 		public static bool autorotateToLandscapeLeft, autorotateToLandscapeRight, autorotateToPortrait, autorotateToPortraitUpsideDown;
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 		public static void SetResolution(int w, int h, bool fullscreen) { }
 	}
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj) { Engine.Destroy(obj, 0); }
 		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DontDestroyOnLoad(Object obj) { }
 	}
 
 	public class ScriptableObject : Object
@@ -66,20 +65,12 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 		public GameObject gameObject { get { return this; } }
 
 		public T GetComponent<T>() where T : class { return components.FirstOrDefault(c => c is T && !c.destroyed) as T; }
 		public Component GetComponent(Type t) { return components.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
 		public Component[] GetComponents(Type t) { return components.Where(c => t.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
 		public T[] GetComponents<T>() where T : class { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-		public T[] GetComponentsInChildren<T>() where T : class
-		{
-			List<T> r = new List<T>(GetComponents<T>());
-			foreach (Transform c in transform) r.AddRange(c.gameObject.GetComponentsInChildren<T>());
-			return r.ToArray();
-		}
 
 		public T AddComponent<T>() where T : Component, new() { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(string typeName)
@@ -125,7 +116,6 @@ namespace UnityEngine
 		{
 			return Engine.Live().FirstOrDefault(o => o.tag == tag);
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.Live().Where(o => o.tag == tag).ToArray(); }
 	}
 
 	public class Component : Object
@@ -140,14 +130,10 @@ namespace UnityEngine
 		public AudioSource audio { get { return go.audio; } }
 		public Collider collider { get { return go.collider; } }
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
-		public Camera camera { get { return go.camera; } }
-		public ParticleEmitter particleEmitter { get { return go.particleEmitter; } }
 		public bool CompareTag(string t) { return go.tag == t; }
 		public T GetComponent<T>() where T : class { return go.GetComponent<T>(); }
 		public Component GetComponent(Type t) { return go.GetComponent(t); }
-		public Component GetComponent(string t) { return go.GetComponent(t); }
 		public Component[] GetComponents(Type t) { return go.GetComponents(t); }
-		public T[] GetComponentsInChildren<T>() where T : class { return go.GetComponentsInChildren<T>(); }
 		public void SendMessage(string method) { go.SendMessage(method); }
 		public void SendMessage(string method, object value) { go.SendMessage(method, value); }
 		public void SendMessage(string method, object value, SendMessageOptions o) { go.SendMessage(method, value, o); }
@@ -197,9 +183,6 @@ namespace UnityEngine
 			return r as Coroutine;
 		}
 		public void StopCoroutine(string method) { Engine.StopCoroutines(this, method); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-		public void Invoke(string method, float time) { StartCoroutine(Engine.Delayed(this, method, time)); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -235,7 +218,6 @@ namespace UnityEngine
 			set { localRotation = _parent == null ? value : Inverse(_parent.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 		public Vector3 position
 		{
@@ -248,12 +230,10 @@ namespace UnityEngine
 				localPosition = new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
 			}
 		}
-		public Transform root { get { return _parent == null ? this : _parent.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
 		public Transform FindChild(string name) { return Find(name); }
 		public Transform Find(string name) { return children.FirstOrDefault(c => c.name == name && !c.destroyed); }
-		public void Translate(Vector3 v) { position = position + v; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}
 }

@@ -31,7 +31,6 @@ namespace UnityEngine
 		}
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
-		public static IEnumerable<string> SceneNames { get { return scenes.Keys; } }
 
 		public static void LoadNow(string name)
 		{
@@ -154,12 +153,6 @@ namespace UnityEngine
 			return v is string && (t.IsPrimitive || t == typeof(decimal));
 		}
 
-		internal static IEnumerator Delayed(MonoBehaviour b, string method, float time)
-		{
-			yield return new WaitForSeconds(time);
-			Invoke(b, method, null, true);
-		}
-
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			Coroutine c = new Coroutine { routine = routine, owner = owner };
@@ -171,7 +164,7 @@ namespace UnityEngine
 		internal static void StopCoroutines(MonoBehaviour owner, string name)
 		{
 			foreach (Coroutine c in coroutines)
-				if (c.owner == owner && (name == null || c.routine.GetType().Name.Contains("<" + name + ">"))) c.done = true;
+				if (c.owner == owner && c.routine.GetType().Name.Contains("<" + name + ">")) c.done = true;
 		}
 
 		static void Resume(Coroutine c, bool first)

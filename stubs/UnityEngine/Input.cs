@@ -11,7 +11,6 @@ namespace UnityEngine
 		public Vector2 position, deltaPosition;
 		public TouchPhase phase;
 		public float deltaTime;
-		public int tapCount;
 	}
 
 	public static class Input
@@ -23,19 +22,17 @@ namespace UnityEngine
 
 		public static Touch[] touches { get { return current; } }
 		public static int touchCount { get { return current.Length; } }
-		public static Touch GetTouch(int i) { return current[i]; }
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static bool GetMouseButtonDown(int b) { return b == 0 && current.Length > 0 && current[0].phase == TouchPhase.Began; }
 		public static bool GetMouseButtonUp(int b) { return b == 0 && current.Length > 0 && (current[0].phase == TouchPhase.Ended || current[0].phase == TouchPhase.Canceled); }
 		public static bool GetMouseButton(int b) { return b == 0 && current.Length > 0; }
-		public static string inputString { get { return string.Empty; } }
 
 		// Host side: each queued entry is one frame's touches.
 		public static bool Idle { get { return queued.Count == 0; } }
 		public static void QueueTap(Vector2 p)
 		{
-			queued.Enqueue(new[] { new Touch { position = p, phase = TouchPhase.Began, tapCount = 1 } });
-			queued.Enqueue(new[] { new Touch { position = p, phase = TouchPhase.Ended, tapCount = 1 } });
+			queued.Enqueue(new[] { new Touch { position = p, phase = TouchPhase.Began } });
+			queued.Enqueue(new[] { new Touch { position = p, phase = TouchPhase.Ended } });
 		}
 		public static void QueueDrag(Vector2 a, Vector2 b, int steps)
 		{

@@ -48,20 +48,16 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool emit = true;
-		public int particleCount { get; private set; }
-		public void Emit() { particleCount++; }
-		public void Emit(int n) { particleCount += n; }
-		public void ClearParticles() { particleCount = 0; }
+		// No particles are simulated, so there are none to clear.
+		public void ClearParticles() { }
 	}
 
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
-		public int particleCount { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Clear() { particleCount = 0; }
-		public void Emit(int n) { particleCount += n; }
+		public void Clear() { }
 	}
 
 	public class AudioClip : Object
@@ -77,7 +73,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, playOnAwake;
+		public bool loop;
 		public float volume = 1, pitch = 1;
 		bool playing;
 		float started;
@@ -85,8 +81,6 @@ namespace UnityEngine
 		public bool isPlaying { get { return playing && clip != null && (loop || Time.time - started < clip.length); } }
 		public void Play() { playing = true; started = Time.time; }
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
-		public void PlayOneShot(AudioClip c) { if (clip == null) clip = c; Play(); }
 	}
 
 	public class AudioListener : Behaviour
