@@ -98,6 +98,7 @@ public static class Player
 		if (anim != null && anim.CurrentClip != null) sb.Append(" clip=" + anim.CurrentClip.name + (anim.Playing ? " playing" : " stopped"));
 		else if (sprite != null) sb.Append(" sprite=" + sprite.CurrentSpriteName);
 		if (g.renderer != null) sb.Append(g.renderer.enabled ? " renderer=on" : " renderer=off");
+		if (g.renderer != null && g.renderer.sharedMaterial != null && g.renderer.sharedMaterial.color != Color.white) sb.Append(" color=" + g.renderer.sharedMaterial.color);
 		foreach (AudioSource a in g.GetComponents<AudioSource>()) if (a.isPlaying) sb.Append(" audio=" + a.clip.name);
 		if (g.camera != null) sb.Append(" background=" + g.camera.backgroundColor);
 		GUIText text = g.GetComponent<GUIText>();

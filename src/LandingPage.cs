@@ -141,7 +141,10 @@ public class LandingPage : MonoBehaviour
 		//deserialize the owned books saved file;
 		HelperClass.DeSerializeOwedBooks();	
 		if(PlayerPrefs.GetString("AppUpdated")!="true")
+		{
 			StartCoroutine(UpdateApp());
+			PlayerPrefs.SetString("AppUpdated","true");
+		}
 		// Covers are only loaded when no restore is running.
 		if(!restoring)
 		{
@@ -941,7 +944,7 @@ public class LandingPage : MonoBehaviour
 	}
     IEnumerator Language(GameObject LangButton)
 	{
-		bool Arabic = PlayerPrefs.GetString("IsArabic")!=null && PlayerPrefs.GetString("IsArabic")!=string.Empty ? Convert.ToBoolean(PlayerPrefs.GetString("IsArabic")) : false;
+		Arabic = PlayerPrefs.GetString("IsArabic")!=null && PlayerPrefs.GetString("IsArabic")!=string.Empty ? Convert.ToBoolean(PlayerPrefs.GetString("IsArabic")) : false;
 		Arabic=!Arabic;
 		PlayerPrefs.SetString("IsArabic",Arabic.ToString());
 		StartCoroutine(ChangeSprites());

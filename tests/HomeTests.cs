@@ -30,8 +30,8 @@ public class HomeTests
 
 	static void Started() { Harness.Start(); Harness.Run(0.1f); }
 
-	// The same device started again, its one-time content update (H14) already done.
-	static void Restarted() { PlayerPrefs.SetString("AppUpdated", "true"); Harness.Restart(); Harness.Run(0.1f); }
+	// The same device started again.
+	static void Restarted() { Harness.Restart(); Harness.Run(0.1f); }
 
 	[Fact]
 	public void H1_StartsOnADaySkyWithMusicACloudAndBubblesUpToTheClamp()
@@ -195,6 +195,10 @@ public class HomeTests
 		Tap("Language");
 		string[] arabic = { "night and dayArabic-32", "night and dayArabic-31", "DayBackAr", "ExitPaperScrollScreenAr", "restoreAR", "EN" };
 		Assert.Equal(arabic, names.Select(SpriteOf));
+		Harness.Do("network none");
+		Tap("Restore");
+		Assert.True(Harness.Drawn("nointernetaccess_Ar"));
+		Harness.TapGui("exit");
 		Restarted();
 		Assert.Equal(arabic, names.Select(SpriteOf));
 		Tap("Credits");

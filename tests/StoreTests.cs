@@ -14,11 +14,11 @@ public class StoreTests
 {
 	const NetworkReachability Wifi = NetworkReachability.ReachableViaLocalAreaNetwork;
 
-	// A new device whose network is set before its first frame; waits for the startup title list
-	// and version check when it is online.
-	static void Boot(NetworkReachability network = Wifi)
+	// A new device (or the same one restarted) whose network is set before its first frame; waits
+	// for the startup title list and version check when it is online.
+	static void Boot(NetworkReachability network = Wifi, bool restart = false)
 	{
-		Harness.Start();
+		if (restart) Harness.Restart(); else Harness.Start();
 		Application.internetReachability = network;
 		StoreLoader.handler = null;
 		Engine.LoadNow("store");
@@ -302,8 +302,6 @@ public class StoreTests
 		Harness.Run(0.2f);
 		Assert.True(Home);
 		Assert.False(Harness.Drawn("BookBG1"));
-		Harness.Until(() => Harness.Drawn("noBooks"));
-		Harness.TapGui("exit");
 		OpenStore();
 		Assert.True(Harness.Drawn("Free"));
 	}
@@ -327,8 +325,7 @@ public class StoreTests
 		});
 		Application.internetReachability = Wifi;
 		Harness.TapGui("Home");
-		Wait(300);
-		Harness.Until(() => !Harness.Drawn("spinner"));
+		Harness.Run(0.2f);
 		OpenStore();
 		Harness.Until(() => File.Exists(Data("FreeBook/Sounds.unity3d")));
 	}
@@ -342,7 +339,6 @@ public class StoreTests
 		try
 		{
 			File.WriteAllText(config, "[{\"CurrentXMLVersion\":\"2\",\"CurrentApplicationVersion\":\"3\"}]");
-			PlayerPrefs.SetString("AppUpdated", "true");
 			Restart();
 			Harness.Until(() => PlayerPrefs.GetFloat("Appver") == 3);
 			Assert.Equal(2, PlayerPrefs.GetFloat("xmlver"));
@@ -363,7 +359,6 @@ public class StoreTests
 		Harness.Do("type WELCOME50");
 		Harness.TapGui("ok");
 		Harness.Until(() => Harness.Drawn("codeActivated"));
-		PlayerPrefs.SetString("AppUpdated", "true");
 		Restart();
 		Assert.True(Owns(1));
 		Assert.Equal(2, OwnedDiscount.owneddiscounts.Single().BookID);
@@ -379,7 +374,6 @@ public class StoreTests
 		OpenStore();
 		BuyFree();
 		Harness.Until(() => Purchased(1));
-		PlayerPrefs.SetString("AppUpdated", "true");
 		File.Delete(Data(PlayerPrefs.GetString("OwnedBooksFileName")));
 		OwnedBooks.ownedbooks.Clear();
 		Restart();
@@ -425,21 +419,36 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void H14_UpdateAppResetsOnceAndRestoresWithTheUpdatingLabel()
+	public void H14_ANewDeviceKeepsItsBooks_AnUpdatedOneResetsOnce()
 	{
 		Boot();
 		OpenStore();
 		BuyFree();
-		Harness.Until(() => Purchased(1));
+		Harness.TapGui("Demo");
+		Harness.Until(() => Owns(3) && File.Exists(Data("DemoBook/XML.xml")) && Purchased(1));
+		Harness.TapGui("Home");
+		Harness.Run(0.5f);
+		Assert.False(Label("Updating"));
+		foreach (NetworkReachability network in new[] { Wifi, NetworkReachability.NotReachable })
+		{
+			Boot(network, true);
+			Harness.Run(0.5f);
+			Assert.False(Label("Updating"));
+			Harness.Do("tap BooksPicket");
+			Harness.Run(1.5f);
+			Assert.NotNull(Harness.Find("The Elephant's Bubbles"));
+			Assert.NotNull(Harness.Find("The Lost Kite"));
+		}
+
+		// A device updated from an older version: its title list is cached and AppUpdated unset.
+		PlayerPrefs.SetString("AppUpdated", "");
 		StoreLoader.handler = null;
 		Harness.Restart();
 		Engine.Step();
 		Assert.True(Label("Updating The Application Content Please Don't cancel"));
-		Assert.Equal("true", PlayerPrefs.GetString("AppUpdated"));
 		Harness.Until(() => Owns(1) && !Label("Updating"));
-		Assert.True(File.Exists(Data("Garnebex/TitleList1.xml")));
+		Assert.False(Owns(3));
 		Assert.True(File.Exists(Data(PlayerPrefs.GetString("OwnedBooksFileName"))));
-
 		Restart();
 		Assert.False(Label("Updating"));
 		Assert.True(Owns(1));
