@@ -7,17 +7,8 @@ using com.soomla.unity;
 /// </summary>
 public class ExampleEventHandler
 {
-	// StoreLoader makes a new handler each time the store loads; only the latest one listens.
-	static ExampleEventHandler current;
-
 	public ExampleEventHandler()
 	{
-		if (current != null)
-		{
-			Events.OnItemPurchased -= current.onItemPurchased;
-			Events.OnCurrencyBalanceChanged -= current.onCurrencyBalanceChanged;
-		}
-		current = this;
 		Events.OnItemPurchased += onItemPurchased;
 		Events.OnCurrencyBalanceChanged += onCurrencyBalanceChanged;
 	}

@@ -5,7 +5,7 @@ using System.Text;
 //Decodes the title list's fields: AES-128 CBC, PKCS7 padding, Base64 text of the cipher bytes
 public class LoadXmlData
 {
-	public const string Key = "GarnebexTitleKey";
+	public const string Key = "ComicsTitleKey16";
 	public const string IV = "TitleListVector1";
 
 	public static string Decrypt(string text)

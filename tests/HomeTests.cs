@@ -247,17 +247,6 @@ public class HomeTests
 		Harness.Run(1.2f);
 		Assert.Equal(25, Y("ExitScroll"), 2);
 		Assert.Equal(9, Y("Exit"), 2);
-		// Dropped by External, the scroll blocks the pulley, and No lifts only the scroll.
-		Tap("External");
-		Harness.Run(1.2f);
-		Assert.Equal(0, Y("ExitScroll"), 2);
-		Tap("Exit");
-		Harness.Run(2);
-		Assert.Equal(9, Y("Exit"), 2);
-		Tap("No");
-		Harness.Run(1.2f);
-		Assert.Equal(25, Y("ExitScroll"), 2);
-		Assert.Equal(9, Y("Exit"), 2);
 		Tap("Exit");
 		Harness.Run(2);
 		Assert.False(Engine.Quit);

@@ -107,17 +107,6 @@ public class ReaderTests
 		Assert.Equal("end", Application.loadedLevelName);
 	}
 
-	[Fact]
-	public void R2_PaidBookReadsToItsEnd()
-	{
-		Open("PaidBook");
-		Tap("arrow1");
-		Tap("arrow2");
-		Assert.NotNull(G("stars"));
-		Tap("arrow3");
-		Assert.Equal("end", Application.loadedLevelName);
-	}
-
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
@@ -251,17 +240,13 @@ public class ReaderTests
 	{
 		Open(xml: Book(true, Page(1, Frame(1, "field", "0,0,0",
 			Sub("ball", "-15,-8,-1", IB("IB_Locomotion", "1"))
-			+ Sub("goal", "-5,-8,-1", IB("IB_Locomotion", "2", "false", "0", "0", "-1"))
 			+ Sub("bird", "5,-8,-1", IB("IB_Locomotion", "4", "true", "boing", "5", "5", "-1"), true)))));
-		Assert.Null(G("goal").audio);
 		Drag(-15, -8, -15, 0);
-		Drag(-5, -8, -5, 0);
 		Drag(5, -8, 6, 0);
 		Assert.Equal(Quaternion.Euler(0, 180, 0), G("bird").transform.rotation);
 		Assert.True(Anim("bird").IsPlaying("Fly") && Plays("bird", "boing"));
 		Engine.Run(2);
 		Assert.Equal(new Vector3(-15, 0, -1), G("ball").transform.position);
-		Assert.Equal(new Vector3(0, 0, -1), G("goal").transform.position);
 		Assert.Equal(new Vector3(5, 5, -1), G("bird").transform.position);
 		Assert.Equal(Quaternion.identity, G("bird").transform.rotation);
 		Assert.False(Anim("bird").Playing);

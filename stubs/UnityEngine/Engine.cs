@@ -16,7 +16,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static List<GameObject> objects = new List<GameObject>();
 		static List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+		static readonly List<Object> pendingDestroy = new List<Object>();
 		static string pendingLevel;
 		static readonly Dictionary<string, MethodInfo[]> methods = new Dictionary<string, MethodInfo[]>();
 		static DateTime lastFrame = DateTime.UtcNow;
@@ -80,9 +80,7 @@ namespace UnityEngine
 			GUI.BeginFrame();
 			foreach (MonoBehaviour b in Behaviours()) if (b.started && Runs(b) && Methods(b.GetType(), "OnGUI").Length > 0) { GUI.BeginCall(); Call(b, "OnGUI"); }
 			GUI.EndFrame();
-			foreach (var d in pendingDestroy.ToList())
-				if (d.Value <= Time.time) { pendingDestroy.Remove(d); DestroyNow(d.Key); }
-			Input.EndFrame();
+			foreach (Object d in pendingDestroy.ToList()) { pendingDestroy.Remove(d); DestroyNow(d); }
 			if (pendingLevel != null) { string l = pendingLevel; pendingLevel = null; LoadNow(l); }
 		}
 
@@ -191,10 +189,10 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void Destroy(Object o, float t)
+		internal static void Destroy(Object o)
 		{
 			if (ReferenceEquals(o, null)) return;
-			pendingDestroy.Add(new KeyValuePair<Object, float>(o, Time.time + t));
+			pendingDestroy.Add(o);
 		}
 
 		internal static void DestroyNow(Object o)

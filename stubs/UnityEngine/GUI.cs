@@ -45,15 +45,7 @@ namespace UnityEngine
 
 		public GUIStyle GetStyle(string name)
 		{
-			switch (name.ToLowerInvariant())
-			{
-				case "label": return label;
-				case "button": return button;
-				case "textfield": return textField;
-				case "box": return box;
-				case "horizontalscrollbar": return horizontalScrollbar;
-				case "verticalscrollbar": return verticalScrollbar;
-			}
+			if (name.ToLowerInvariant() == "label") return label;
 			Debug.Log("Unable to find style '" + name + "'");
 			return GUIStyle.none;
 		}

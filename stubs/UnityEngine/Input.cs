@@ -53,7 +53,6 @@ namespace UnityEngine
 			if (current.Length > 0) mouse = current[0].position;
 			if (GetMouseButtonDown(0)) pressPosition = mouse;
 		}
-		internal static void EndFrame() { }
 		internal static void ResetState() { queued.Clear(); current = new Touch[0]; mouse = Vector2.zero; }
 	}
 }

@@ -167,10 +167,7 @@ namespace UnityEngine
 			return AudioClip.Create(name, samples, channels, rate, false, false);
 		}
 
-		public Object Load(string name) { Object o; return assets != null && assets.TryGetValue(name, out o) ? o : null; }
-		public Object Load(string name, Type type) { Object o = Load(name); return type.IsInstanceOfType(o) ? o : null; }
 		public Object[] LoadAll() { return assets == null ? new Object[0] : new List<Object>(assets.Values).ToArray(); }
-		public bool Contains(string name) { return assets != null && assets.ContainsKey(name); }
 		public void Unload(bool unloadAllLoadedObjects) { assets = null; }
 	}
 }

@@ -79,8 +79,6 @@ namespace UnityEngine
 			return Engine.Live().SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed).ToList();
 		}
 
-		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray.origin, ray.direction, out hit); }
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { return Raycast(ray.origin, ray.direction, out hit); }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit)
 		{
 			// Rays from the orthographic camera run along +z: the nearest box under the point is hit.

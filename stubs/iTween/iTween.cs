@@ -169,7 +169,7 @@ public class iTween : MonoBehaviour
 		if (args["oncomplete"] != null)
 		{
 			GameObject target = args["oncompletetarget"] as GameObject ?? gameObject;
-			target.SendMessage(args["oncomplete"].ToString(), args["oncompleteparams"], SendMessageOptions.DontRequireReceiver);
+			target.SendMessage(args["oncomplete"].ToString(), null, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 
