@@ -43,8 +43,8 @@ public static class StoreScene
 
 		tk2dAnimatedSprite elephant = Sprite<tk2dAnimatedSprite>("Elephant", p, -9, -6, 6, 6, null);
 		elephant.anim = new tk2dSpriteAnimation(new tk2dSpriteAnimationClip("Bubble", 48, 24, tk2dSpriteAnimationClip.WrapMode.Once),
-			new tk2dSpriteAnimationClip("IdleBlink", 24, 12, tk2dSpriteAnimationClip.WrapMode.Loop),
-			new tk2dSpriteAnimationClip("Sleep", 24, 12, tk2dSpriteAnimationClip.WrapMode.Loop));
+			new tk2dSpriteAnimationClip("IdleBlink", 24, 12, tk2dSpriteAnimationClip.WrapMode.Once),
+			new tk2dSpriteAnimationClip("Sleep", 24, 12, tk2dSpriteAnimationClip.WrapMode.Once));
 		lp.MyElephant = elephant.gameObject;
 		lp.volume = Sprite<tk2dSprite>("Volume", p, -18, 10.5f, 2, 2, "Volume", "soundON", "soundOFF");
 		lp.language = Sprite<tk2dSprite>("Language", p, -15.5f, 10.5f, 2, 2, "Language", "AR2", "EN");

@@ -51,7 +51,8 @@ public class IB_Base : MonoBehaviour
         }
 
         // Reached once touched or deactivated, leaving the sprite white.
-        thesprite.color = Color.white;
+        if (thesprite != null)
+            thesprite.color = Color.white;
     }
 
 

@@ -86,7 +86,7 @@ public class IB_Delay : IB_Base
 	//override parent interact
     protected override void Interact(int state)
     {
-        if (AddedInteractivity == 0)
+        if (AddedInteractivity == 0 || state == 0)
         {
             base.Interact(state);
             //Delay activation

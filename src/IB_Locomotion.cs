@@ -103,7 +103,7 @@ public class IB_Locomotion : IB_Base
                     // Without snap (mode 1 or unknown), the object stays where it was released.
                     if(touchedObj && _snap)
                     {
-                        StartCoroutine(snap());
+                        StartCoroutine("snap");
                     
                     }
 
@@ -259,6 +259,7 @@ public class IB_Locomotion : IB_Base
         //Reset to the state that has when the scene is loaded...
         if (state == 0)
         {
+            StopCoroutine("snap");
             if (_animate)
             {
                 animations.StopAndResetFrame();

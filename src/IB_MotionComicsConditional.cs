@@ -224,6 +224,11 @@ public class IB_MotionComicsConditional : IB_Base {
 			// Cleared on play so Update restarts only after the item has gone below the parent's z
 			// again.
 			_lasthidden = false;
+			// A replay starts from the pose captured in Start.
+			iTween.Stop(gameObject,true);
+			gameObject.transform.position = origPos;
+			gameObject.transform.localScale = origScale;
+			gameObject.transform.rotation = origRot;
 			if (_playAnim) {
 				animations.Play ();		
 			}

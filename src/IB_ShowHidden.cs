@@ -104,7 +104,8 @@ public class IB_ShowHidden : IB_Base
 			if(_playAnim && animations != null){
 				// Retries the lookup in case the hidden object did not exist yet when Start ran.
 				if(HiddenObj == null){
-					HiddenObj = GameObject.Find(HiddenObjName);
+					if(HiddenObj = GameObject.Find(HiddenObjName))
+						HiddenoriginalPosition = HiddenObj.transform.position;
 				}
 				animations.Play();
 				if(_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip)){

@@ -243,7 +243,9 @@ public class LandingPage : MonoBehaviour
 		foreach(Touch touch in Input.touches)
 		{
 			// touchInfoArray has five slots, so it is indexed by fingerId and each entry is
-			// created lazily the first time that finger appears.
+			// created lazily the first time that finger appears; further fingers are ignored.
+			if (touch.fingerId >= touchInfoArray.Length)
+				continue;
 			if (touchInfoArray [touch.fingerId] == null)
 				touchInfoArray [touch.fingerId] = new TouchInfo ();
 			position = Camera.main.ScreenToWorldPoint (touch.position);
@@ -858,8 +860,9 @@ public class LandingPage : MonoBehaviour
 			
 			if(Pulley.name == "Exit")
 			{
-					// A scroll dropped by the external button can't be pulled again by the pulley.
-					if(_exitBack)
+					// A scroll dropped by the external button or the pulley can't be pulled again
+					// by the pulley.
+					if(_exitBack || _exitPulled)
 						yield break;
 					iTween.MoveBy(Pulley, iTween.Hash("Y",10,"time",0.5,"easetype","easeInBack"));
 					yield return new WaitForSeconds(0.6f);
@@ -998,11 +1001,13 @@ public class LandingPage : MonoBehaviour
 			if(generatedbubbles<bubbleclamp)
 			{
 				ElephantAnim.Play("Bubble");
-				// The completion delegate spawns a bubble and restarts Elephant, so the elephant
-				// keeps blowing bubbles until generatedbubbles reaches bubbleclamp; Bubble
-				// decrements the count when a bubble is popped, letting the loop resume.
+				// The completion delegate spawns a bubble when the Bubble clip ends and restarts
+				// Elephant, so the elephant keeps blowing bubbles until generatedbubbles reaches
+				// bubbleclamp; the idle clips' ends run Elephant again, and Bubble decrements the
+				// count when a bubble is popped, letting the loop resume.
 				ElephantAnim.animationCompleteDelegate = delegate(tk2dAnimatedSprite sprite, int clipId) {
-					StartCoroutine(BubbleSpawn());
+					if(clipId == ElephantAnim.GetClipIdByName("Bubble"))
+						StartCoroutine(BubbleSpawn());
 					StartCoroutine(Elephant());
 				};
 				yield return null;
@@ -1064,9 +1069,9 @@ public class LandingPage : MonoBehaviour
 
 			yield return new WaitForSeconds(duration/2);
 			a1.Stop();
+			a2.Play();
 			iTween.AudioTo(gameObject, 1, 1.0f, duration/2);
 			yield return new WaitForSeconds(duration/2);
-			a2.Play();
 			// Swaps the roles so CurrAS is always the track now playing, which Volume and
 			// ChangeSprites restart on unmute.
 			AudioSource temp = NexAS;

@@ -211,16 +211,18 @@ public class ReaderTests
 	}
 
 	[Fact]
-	public void B3_DelayAddsTheBehaviourAfterItsTime()
+	public void B3_DelayAddsTheBehaviourAfterItsTime_AndRemovesItWhenTheFrameIsLeft()
 	{
-		ReadingScript rs = Open();
-		Next(rs, true);
-		Next(rs, true);
-		Next(rs, false);
+		ReadingScript rs = Open(xml: Book(true, Page(1, Frame(1, "sky", "0,0,0", Sub("cloud", "3,4,-1", IB("IB_Delay", "1", "IB_AutoAnimate"), true))
+			+ Frame(2, "field", "8,0,0", ""))));
 		Assert.Null(G("cloud").GetComponent<IB_AutoAnimate>());
 		Engine.Run(1.1f);
 		Assert.NotNull(G("cloud").GetComponent<IB_AutoAnimate>());
 		Assert.True(Anim("cloud").IsPlaying("Drift"));
+		Next(rs, false);
+		Assert.False(Anim("cloud").Playing);
+		Engine.Run(0.6f);
+		Assert.Null(G("cloud").GetComponent<IB_AutoAnimate>());
 	}
 
 	[Fact]
@@ -276,6 +278,12 @@ public class ReaderTests
 		Assert.True(Anim("bird").IsPlaying("Fly"));
 		Engine.Run(1.1f);
 		Assert.Equal(new Vector3(-13, 5, -1), G("bird").transform.position);
+		// Gone behind its frame and back, it plays again from where it started.
+		G("bird").transform.position = new Vector3(-13, 5, 1);
+		Step(2);
+		G("bird").transform.position = new Vector3(-13, 5, -1);
+		Engine.Run(1.1f);
+		Assert.Equal(new Vector3(-13, 5, -1), G("bird").transform.position);
 		Next(rs, false);
 		Assert.Equal(new Vector3(-16, 5, -1), G("bird").transform.position);
 	}
@@ -294,6 +302,15 @@ public class ReaderTests
 		Assert.True(Plays("box", "pop"));
 		Tap("box");
 		Assert.Equal(new Vector3(8, -38, -1), G("star").transform.position);
+
+		// An animated box whose hidden object is made after the box's Start.
+		Open(xml: Book(true, Page(1, Frame(1, "field", "0,0,0", Sub("bird", "5,-8,-1", IB("IB_ShowHidden", "moon", "12", "6", "-1", "true"), true)))));
+		new GameObject("moon").transform.position = new Vector3(3, 3, -1);
+		Tap("bird");
+		Engine.Run(1.1f);
+		Assert.Equal(new Vector3(12, 6, -1), G("moon").transform.position);
+		Tap("bird");
+		Assert.Equal(new Vector3(3, 3, -1), G("moon").transform.position);
 	}
 
 	[Fact]

@@ -179,6 +179,8 @@ public class StoreTests
 		Harness.TapGui("BookBG1", 1);
 		Assert.Contains(GUI.LastFrame, i => i.Content == ArabicFixer.Fix("أرنب القمر"));
 		Assert.True(Label(ArabicFixer.Fix("عدد الصفحات: 2")));
+		// The synopsis is wrapped with its words kept apart.
+		Assert.True(Label(ArabicFixer.Fix("سلما من")));
 	}
 
 	[Fact]
@@ -202,7 +204,11 @@ public class StoreTests
 	[Fact]
 	public void S4_S5_FreeBookIsOwnedDownloadedRecordedAndRead()
 	{
-		Boot();
+		// The store is opened on a new device before its start-up title list and version check are in.
+		Harness.Start();
+		Application.internetReachability = Wifi;
+		Engine.LoadNow("store");
+		Engine.Step();
 		OpenStore();
 		List<string> progress = BuyFree();
 		Assert.Contains(progress, p => p.StartsWith("(4/4): "));
@@ -322,11 +328,14 @@ public class StoreTests
 			Assert.True(Harness.Drawn("nointernetaccess"));
 			Harness.TapGui("exit");
 			Assert.False(Harness.Drawn("nointernetaccess"));
+			Application.internetReachability = Wifi;
+			Harness.TapGui("Home");
+			Harness.Run(0.2f);
+			OpenStore();
+			Harness.Until(() => Harness.Drawn("error"));
 		});
-		Application.internetReachability = Wifi;
-		Harness.TapGui("Home");
-		Harness.Run(0.2f);
-		OpenStore();
+		// The retry downloads what the failed download, here the one started on opening the store, left out.
+		Harness.TapGui("retry");
 		Harness.Until(() => File.Exists(Data("FreeBook/Sounds.unity3d")));
 	}
 

@@ -112,7 +112,7 @@ namespace com.soomla.unity
 		static string storedFor;
 
 		// As the library does, the items stored by the device's first initialization are kept until the
-		// assets' version changes (StoreLoader initializes again with an empty list once its books are loaded).
+		// assets' version changes (StoreLoader initializes again each time the store opens).
 		public static void Initialize(IStoreAssets assets)
 		{
 			string key = Application.persistentDataPath + "#" + assets.GetVersion();

@@ -604,7 +604,8 @@ namespace com.soomla.unity
                 }
             }
             #endregion
-            DownloadingBook = -1;
+            // A failed download keeps its book for the error popup's retry.
+            DownloadingBook = msgtype == MsgTypes.DownloadError ? id : -1;
             try
             {
                 GameObject.Find("LoadingPage").SendMessage("UpdateMybooks");
@@ -835,6 +836,8 @@ namespace com.soomla.unity
                 PlayerPrefs.SetString("First", "0");
                 yield return null;
             }
+            else
+                booksL.AddRange(books.Values);
             Loadcomplete();
             status = Status.IsStore;
             int ver = int.Parse(PlayerPrefs.GetFloat("xmlver").ToString());
@@ -902,7 +905,7 @@ namespace com.soomla.unity
             #region "Book_Arranger"
             pos = new Vector2(10, 10 + 90);
             col = 0; row = 0;
-            productSize = Screen.width * (0.3f); totalHeight = books.Count / 3 * productSize + pos.y * 3; ExtraHeight = (IsDetailedView ? DetailsHeight : 0.0f);
+            productSize = Screen.width * (0.3f); totalHeight = (books.Count + 2) / 3 * productSize + pos.y * 3; ExtraHeight = (IsDetailedView ? DetailsHeight : 0.0f);
             backupfontsize = GUI.skin.label.fontSize;
             backupColor = GUI.color;
             c = new Color(148.0f / 255, 88.0f / 255, 39.0f / 255);
@@ -1597,11 +1600,11 @@ namespace com.soomla.unity
             string temp = string.Empty;
             for (int l = 0; l < lines.Length; ++l)
             {
-                string[] wrds = lines[l].Split(' ');
+                string[] wrds = lines[l].Trim().Split(' ');
                 temp = wrds[wrds.Length - 1];
                 for (int j = wrds.Length - 2; j >= 0; j--)
                 {
-                    temp += wrds[j];
+                    temp += " " + wrds[j];
                 }
                 if (l > 0)
                     tempStr = tempStr + '\n' + temp;
