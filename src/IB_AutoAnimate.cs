@@ -13,7 +13,7 @@ public class IB_AutoAnimate : IB_Base
     //If the subframe has sound... 
     bool _playSound = false;
     bool _Soundloop = false;
-    AudioSource A;
+    AudioSource audioSource;
     string soundEffectClip;
 	// Use this for initialization
 	protected override void Start ()
@@ -27,8 +27,8 @@ public class IB_AutoAnimate : IB_Base
 
         getParameters();
 
-        ReadingScript RR = Camera.main.GetComponent<ReadingScript>();
-        if (!RR._Iscomic)
+        ReadingScript readingScript = Camera.main.GetComponent<ReadingScript>();
+        if (!readingScript._Iscomic)
         {
             Interact(1);
         }
@@ -45,9 +45,9 @@ public class IB_AutoAnimate : IB_Base
         if (Params.Count > 0)
         {
             _playSound = true;
-            soundEffectClip = Params[0].ToString();
+            soundEffectClip = Params[0];
             gameObject.AddComponent<AudioSource>();
-            A = GetComponent<AudioSource>();
+            audioSource = GetComponent<AudioSource>();
         }
 
         if (Params.Count > 1)
@@ -71,7 +71,7 @@ public class IB_AutoAnimate : IB_Base
         {
         animations.StopAndResetFrame();
         if (_playSound)
-            A.Stop();
+            audioSource.Stop();
         
         }
 
@@ -82,9 +82,9 @@ public class IB_AutoAnimate : IB_Base
             animations.Play();
             if (_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip))
             {
-                A.clip = ReadingScript.Titlesounds[soundEffectClip];
-                A.audio.loop = _Soundloop;
-                A.Play();
+                audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+                audioSource.audio.loop = _Soundloop;
+                audioSource.Play();
             }
         }
 

@@ -65,9 +65,9 @@ public class IB_Base : MonoBehaviour
     public  void SetParameters(List<string> IncomingParams)
     {
         // Appends, so a second call adds to the earlier parameters.
-        foreach (string riri in IncomingParams)
+        foreach (string param in IncomingParams)
         {
-            Params.Add(riri);
+            Params.Add(param);
         }
     }
     /// <summary>

@@ -15,7 +15,7 @@ public class IB_Collision : IB_Base
 
     bool _playSound = false;
     string soundEffectClip;
-    AudioSource A;
+    AudioSource audioSource;
 
     tk2dAnimatedSprite animations;
     tk2dAnimatedSprite Colanimation;
@@ -113,15 +113,15 @@ public class IB_Collision : IB_Base
         // plus an optional [3] sound key. int.Parse throws on text that is not a number.
         CollEnter = int.Parse(Params[0]);
         CollExit = int.Parse(Params[1]);
-        ColName = Params[2].ToString();
+        ColName = Params[2];
 
         //If the subframe has sound... 
         if (Params.Count > 3)
         {
             _playSound = true;
-            soundEffectClip = Params[3].ToString();
+            soundEffectClip = Params[3];
             gameObject.AddComponent<AudioSource>();
-            A = GetComponent<AudioSource>();
+            audioSource = GetComponent<AudioSource>();
         
         }
     }
@@ -154,16 +154,16 @@ public class IB_Collision : IB_Base
                     break;
                 //add next page 
                 case 4:
-                    ReadingScript RRR = Camera.main.GetComponent<ReadingScript>();
+                    ReadingScript readingScript = Camera.main.GetComponent<ReadingScript>();
                     // Comic mode advances a frame, otherwise a page. The coroutine runs on
                     // ReadingScript, so it belongs to the camera object, not to this one.
-                    if (RRR._Iscomic)
+                    if (readingScript._Iscomic)
                     {
-                        RRR.StartCoroutine(RRR.NextFrame());
+                        readingScript.StartCoroutine(readingScript.NextFrame());
 
                     }
                     else
-                        RRR.StartCoroutine(RRR.NextPage());
+                        readingScript.StartCoroutine(readingScript.NextPage());
                     break;
 
                 //Negative values mean reverting the effect when the user has collided. 
@@ -187,8 +187,8 @@ public class IB_Collision : IB_Base
             // The sound plays only for positive codes, including 4; the stop codes stay silent.
             if (_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip) && CollEnter >0)
             {
-                A.clip = ReadingScript.Titlesounds[soundEffectClip];
-                A.Play();
+                audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+                audioSource.Play();
             }
          }
     }
@@ -224,14 +224,14 @@ public class IB_Collision : IB_Base
 
                             break;
                         case 4:
-                            ReadingScript RRR = Camera.main.GetComponent<ReadingScript>();
-                            if (RRR._Iscomic)
+                            ReadingScript readingScript = Camera.main.GetComponent<ReadingScript>();
+                            if (readingScript._Iscomic)
                             {
-                                RRR.StartCoroutine(RRR.NextFrame());
+                                readingScript.StartCoroutine(readingScript.NextFrame());
 
                             }
                             else
-                                RRR.StartCoroutine(RRR.NextPage());
+                                readingScript.StartCoroutine(readingScript.NextPage());
                             break;
 
                         //Negative values mean reverting the effect when the user has collided. 
@@ -254,8 +254,8 @@ public class IB_Collision : IB_Base
                     }
                     if (_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip) && CollExit > 0)
                     {
-                        A.clip = ReadingScript.Titlesounds[soundEffectClip];
-                        A.Play();
+                        audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+                        audioSource.Play();
                     }
                 }
                         

@@ -15,7 +15,7 @@ public class IB_Delay : IB_Base
     //Parameters to be sent to the future interactivity
 	float delayTime;
     string interactivity;
-    IB_Base tempIBBase;
+    IB_Base addedBehaviour;
     int AddedInteractivity=0;
     //the list
     List<string> newparams = new List<string>();
@@ -25,8 +25,8 @@ public class IB_Delay : IB_Base
 	{
 
         getParameters();
-        ReadingScript RR = Camera.main.GetComponent<ReadingScript>();
-        if (!RR._Iscomic)
+        ReadingScript readingScript = Camera.main.GetComponent<ReadingScript>();
+        if (!readingScript._Iscomic)
         {
             Interact(1);
         }
@@ -46,7 +46,7 @@ public class IB_Delay : IB_Base
 		// Params: [0] delay in seconds, [1] component type name, [2..] forwarded. E.g.
 		// {"2","IB_AutoAnimate","clip"} waits 2 s, then forwards {"clip"}.
 		delayTime = 	float.Parse(Params[0]);
-        interactivity = Params[1].ToString();
+        interactivity = Params[1];
         if(Params.Count >2)
         {
         	//skips 2 indexes to send only the ones that belong to the new interactivity
@@ -69,15 +69,14 @@ public class IB_Delay : IB_Base
             yield return new WaitForSeconds(delayTime);
          
 			// The named type must derive from IB_Base, or the cast throws.
-			tempIBBase =  (IB_Base)gameObject.AddComponent(interactivity);
+			addedBehaviour =  (IB_Base)gameObject.AddComponent(interactivity);
             // Set before the new component's Start runs, so its own getParameters finds them.
-            tempIBBase.SetParameters(newparams);
+            addedBehaviour.SetParameters(newparams);
 			//we send the interact message with state 1
-            int state = 1;
 
             // SendMessage calls Interact on every component of this object, this one included.
             // AddedInteractivity = 1 makes this one ignore it.
-            tempIBBase.SendMessage("Interact", state, SendMessageOptions.DontRequireReceiver);
+            addedBehaviour.SendMessage("Interact", 1, SendMessageOptions.DontRequireReceiver);
         }
 
 	}
@@ -105,12 +104,12 @@ public class IB_Delay : IB_Base
 
     private IEnumerator RemoveInteractivity()
     {
-        if (interactivity != null && tempIBBase != null )
+        if (interactivity != null && addedBehaviour != null )
         {
             // Removal happens half a second after deactivation and only once a component was
             // added.
             yield return new WaitForSeconds(0.5f);
-            Destroy(tempIBBase);
+            Destroy(addedBehaviour);
             AddedInteractivity = 0;
         }
     }

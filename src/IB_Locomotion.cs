@@ -11,7 +11,7 @@ public class IB_Locomotion : IB_Base
 {
 
     //Movility parameters
-    int Hashcount=2;
+    int snapIndex=2;
     bool _drag = false;
     bool _snap = false;
     bool _animate = false;
@@ -31,7 +31,7 @@ public class IB_Locomotion : IB_Base
 
     bool _playSound = false;
     string soundEffectClip;
-    AudioSource A;
+    AudioSource audioSource;
 
     protected override void Start()
     {
@@ -60,8 +60,8 @@ public class IB_Locomotion : IB_Base
             {
                 // The touch is projected at the far plane, then z is forced to the object's own,
                 // so dragging never changes its depth.
-                Vector3 ddf = new Vector3(t.position.x, t.position.y, Camera.main.farClipPlane);
-                position = Camera.main.ScreenToWorldPoint(ddf);
+                Vector3 fingerpos = new Vector3(t.position.x, t.position.y, Camera.main.farClipPlane);
+                position = Camera.main.ScreenToWorldPoint(fingerpos);
                 position.z = gameObject.transform.position.z;
 
                 ray = Camera.main.ScreenPointToRay(new Vector3(t.position.x, t.position.y, Camera.main.nearClipPlane));
@@ -154,30 +154,29 @@ public class IB_Locomotion : IB_Base
          
 
         // Layout: [0] mode, [1] sound flag, [2] sound key if the flag is true, then snap x, y, z.
-        // Hashcount marks snap x: 2 without sound, 3 with it. E.g.
+        // snapIndex marks snap x: 2 without sound, 3 with it. E.g.
         // {"2","true","boing","1","0","0"} snaps to (1,0,0).
         if (Params.Count > 1)
         {
             _playSound = bool.Parse(Params[1]);
             if (_playSound)
             {
-                soundEffectClip = Params[2].ToString();
+                soundEffectClip = Params[2];
                 gameObject.AddComponent<AudioSource>();
-                A = GetComponent<AudioSource>();
-                Hashcount = 3;
+                audioSource = GetComponent<AudioSource>();
+                snapIndex = 3;
             }
         }
         // Without these values, SnapPosition stays the start position. Fewer than three values
         // make the parse throw.
-        if (Params.Count > Hashcount)
+        if (Params.Count > snapIndex)
         {
             
-            SnapPosition.x = float.Parse(Params[Hashcount]);
-            SnapPosition.y = float.Parse(Params[Hashcount+1]);
-            SnapPosition.z = float.Parse(Params[Hashcount + 2]); 
+            SnapPosition.x = float.Parse(Params[snapIndex]);
+            SnapPosition.y = float.Parse(Params[snapIndex+1]);
+            SnapPosition.z = float.Parse(Params[snapIndex + 2]); 
         }
 
-        //Snapto assigns a position.
 
 
     }
@@ -216,8 +215,8 @@ public class IB_Locomotion : IB_Base
 
         if (_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip))
         {
-            A.clip = ReadingScript.Titlesounds[soundEffectClip];
-            A.Play();
+            audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+            audioSource.Play();
         }
 
 
@@ -241,7 +240,7 @@ public class IB_Locomotion : IB_Base
         // Restoring the rotation undoes any directional flip.
         gameObject.transform.rotation = originalRotation;
         if(_playSound)
-        A.Stop();
+        audioSource.Stop();
 
     }
 

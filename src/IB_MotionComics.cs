@@ -13,7 +13,7 @@ public class IB_MotionComics : IB_Base {
 	private bool _colliderActive = true;
 	private bool _Auto;
 	private string soundEffectClip;
-	private AudioSource A;
+	private AudioSource audioSource;
 	private bool _playAnim;
 	private tk2dAnimatedSprite animations;
 	private bool _ON = false;
@@ -36,7 +36,7 @@ public class IB_MotionComics : IB_Base {
 		// component is fetched next.
 		getParameters ();
 		if (_playAnim) {
-			animations = (tk2dAnimatedSprite)gameObject.GetComponent<tk2dAnimatedSprite>();
+			animations = gameObject.GetComponent<tk2dAnimatedSprite>();
 		}
 		base.Start ();
 		// Captured after base.Start so a later exit toggle can snap the item back to this pose.
@@ -115,9 +115,9 @@ public class IB_MotionComics : IB_Base {
 		if (_playSound) {
 			// With sound on, the tween slots start at 7 instead of 6.
 			Hashcount = 7;
-			soundEffectClip = Params[6].ToString ();
+			soundEffectClip = Params[6];
 			gameObject.AddComponent<AudioSource>();
-			A = this.GetComponent<AudioSource>();
+			audioSource = this.GetComponent<AudioSource>();
 		}
 		if (Mover != 0) {
 			Movetable = new Hashtable ();
@@ -127,26 +127,26 @@ public class IB_MotionComics : IB_Base {
 			// of entries throws on the last key.
 			string[] vals = Params [Hashcount].Split (',');
 			for (int ins = 0; ins < vals.Length; ins=ins+2) {
-				string typeOfValue = vals[ins+1].ToString().Substring (0,1);
+				string typeOfValue = vals[ins+1].Substring (0,1);
 				switch (typeOfValue) {
 				case "s":
-					Movetable.Add(vals[ins].ToString (), vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					Movetable.Add(vals[ins], vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					break;
 				case "d":
-					Movetable.Add(vals[ins].ToString (), double.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Movetable.Add(vals[ins], double.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "f":
-					Movetable.Add(vals[ins].ToString (), float.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Movetable.Add(vals[ins], float.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "b":
-					Movetable.Add(vals[ins].ToString (), bool.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Movetable.Add(vals[ins], bool.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "g":
 					// A g value naming an object not in the scene is dropped silently rather than
 					// added as null.
-					GameObject tempGO = GameObject.Find(vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					GameObject tempGO = GameObject.Find(vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					if(tempGO !=null){
-						Movetable.Add (vals[ins], (GameObject)(tempGO));
+						Movetable.Add (vals[ins], tempGO);
 					}
 					break;
 				default:
@@ -163,24 +163,24 @@ public class IB_MotionComics : IB_Base {
 			Scaletable = new Hashtable ();
 			string[] vals = Params [Hashcount].Split (',');
 			for (int ins = 0; ins < vals.Length; ins=ins+2) {
-				string typeOfValue = vals[ins+1].ToString().Substring (0,1);
+				string typeOfValue = vals[ins+1].Substring (0,1);
 				switch (typeOfValue) {
 				case "s":
-					Scaletable.Add(vals[ins].ToString (), vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					Scaletable.Add(vals[ins], vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					break;
 				case "d":
-					Scaletable.Add(vals[ins].ToString (), double.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Scaletable.Add(vals[ins], double.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "f":
-					Scaletable.Add(vals[ins].ToString (), float.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Scaletable.Add(vals[ins], float.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "b":
-					Scaletable.Add(vals[ins].ToString (), bool.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Scaletable.Add(vals[ins], bool.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "g":
-					GameObject tempGO = GameObject.Find(vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					GameObject tempGO = GameObject.Find(vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					if(tempGO !=null){
-						Scaletable.Add (vals[ins], (GameObject)(tempGO));
+						Scaletable.Add (vals[ins], tempGO);
 					}
 					break;
 				default:
@@ -194,24 +194,24 @@ public class IB_MotionComics : IB_Base {
 			Rotatetable = new Hashtable ();
 			string[] vals = Params [Hashcount].Split (',');
 			for (int ins = 0; ins < vals.Length; ins=ins+2) {
-				string typeOfValue = vals[ins+1].ToString().Substring (0,1);
+				string typeOfValue = vals[ins+1].Substring (0,1);
 				switch (typeOfValue) {
 				case "s":
-					Rotatetable.Add(vals[ins].ToString (), vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					Rotatetable.Add(vals[ins], vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					break;
 				case "d":
-					Rotatetable.Add(vals[ins].ToString (), double.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Rotatetable.Add(vals[ins], double.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "f":
-					Rotatetable.Add(vals[ins].ToString (), float.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Rotatetable.Add(vals[ins], float.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "b":
-					Rotatetable.Add(vals[ins].ToString (), bool.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Rotatetable.Add(vals[ins], bool.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "g":
-					GameObject tempGO = GameObject.Find(vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					GameObject tempGO = GameObject.Find(vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					if(tempGO !=null){
-						Rotatetable.Add (vals[ins], (GameObject)(tempGO));
+						Rotatetable.Add (vals[ins], tempGO);
 					}
 					break;
 				default:
@@ -268,8 +268,8 @@ public class IB_MotionComics : IB_Base {
 			}
 			if (_playSound){
 				if (ReadingScript.Titlesounds.ContainsKey(soundEffectClip)) {
-					A.clip = ReadingScript.Titlesounds[soundEffectClip];
-					A.Play ();
+					audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+					audioSource.Play ();
 				}
 			}
 			_ON = true;
@@ -280,8 +280,8 @@ public class IB_MotionComics : IB_Base {
 	}
 	
 	/// <summary>
-	/// Overload used by Interact: it turns the item on if off, otherwise stops tweens and restores
-	/// the pose, sound and animation frame captured in Start.
+	/// Overload used by Interact: it turns the item on if off, otherwise stops tweens, restores the
+	/// pose captured in Start, stops the sound and resets the animation frame.
 	/// </summary>
 	private IEnumerator Toggle(bool Exiting){
 		
@@ -324,8 +324,8 @@ public class IB_MotionComics : IB_Base {
 			}
 			if (_playSound){
 				if (ReadingScript.Titlesounds.ContainsKey(soundEffectClip)) {
-					A.clip = ReadingScript.Titlesounds[soundEffectClip];
-					A.Play ();
+					audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+					audioSource.Play ();
 				}
 			}
 			_ON = true;
@@ -337,7 +337,7 @@ public class IB_MotionComics : IB_Base {
 			gameObject.transform.localScale = origScale;
 			gameObject.transform.rotation = origRot;
 			if (_playSound) {
-				A.Stop ();
+				audioSource.Stop ();
 			}
 			if (_playAnim) {
 				animations.StopAndResetFrame ();		
@@ -359,7 +359,7 @@ public class IB_MotionComics : IB_Base {
 		base.Interact (state);
 		// The sprite may still be unset when Interact runs before Start has fetched it.
 		if (_playAnim && animations == null) {
-			animations = (tk2dAnimatedSprite)gameObject.GetComponent<tk2dAnimatedSprite>();		
+			animations = gameObject.GetComponent<tk2dAnimatedSprite>();		
 		}
 		if (state == 0) {
 			_ON = true;

@@ -12,7 +12,7 @@ public class IB_MotionComicsConditional : IB_Base {
 	private bool _playSound = false;
 	private bool _Auto;
 	private string soundEffectClip;
-	private AudioSource A;
+	private AudioSource audioSource;
 	private bool _playAnim;
 	private tk2dAnimatedSprite animations;
 	private bool _ON = false;
@@ -33,7 +33,7 @@ public class IB_MotionComicsConditional : IB_Base {
 	protected override void Start () {
 		getParameters ();
 		if (_playAnim) {
-			animations = (tk2dAnimatedSprite)gameObject.GetComponent<tk2dAnimatedSprite>();
+			animations = gameObject.GetComponent<tk2dAnimatedSprite>();
 		}
 		base.Start ();
 		origPos = gameObject.transform.position;
@@ -114,32 +114,32 @@ public class IB_MotionComicsConditional : IB_Base {
 		_playSound = bool.Parse (Params [5]);
 		if (_playSound) {
 			Hashcount = 7;
-			soundEffectClip = Params[6].ToString ();
+			soundEffectClip = Params[6];
 			gameObject.AddComponent<AudioSource>();
-			A = this.GetComponent<AudioSource>();
+			audioSource = this.GetComponent<AudioSource>();
 		}
 		if (Mover != 0) {
 			Movetable = new Hashtable ();
 			string[] vals = Params [Hashcount].Split (',');
 			for (int ins = 0; ins < vals.Length; ins=ins+2) {
-				string typeOfValue = vals[ins+1].ToString().Substring (0,1);
+				string typeOfValue = vals[ins+1].Substring (0,1);
 				switch (typeOfValue) {
 				case "s":
-					Movetable.Add(vals[ins].ToString (), vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					Movetable.Add(vals[ins], vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					break;
 				case "d":
-					Movetable.Add(vals[ins].ToString (), double.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Movetable.Add(vals[ins], double.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "f":
-					Movetable.Add(vals[ins].ToString (), float.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Movetable.Add(vals[ins], float.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "b":
-					Movetable.Add(vals[ins].ToString (), bool.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Movetable.Add(vals[ins], bool.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "g":
-					GameObject tempGO = GameObject.Find(vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					GameObject tempGO = GameObject.Find(vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					if(tempGO !=null){
-						Movetable.Add (vals[ins], (GameObject)(tempGO));
+						Movetable.Add (vals[ins], tempGO);
 					}
 					break;
 				default:
@@ -154,24 +154,24 @@ public class IB_MotionComicsConditional : IB_Base {
 			Scaletable = new Hashtable ();
 			string[] vals = Params [Hashcount].Split (',');
 			for (int ins = 0; ins < vals.Length; ins=ins+2) {
-				string typeOfValue = vals[ins+1].ToString().Substring (0,1);
+				string typeOfValue = vals[ins+1].Substring (0,1);
 				switch (typeOfValue) {
 				case "s":
-					Scaletable.Add(vals[ins].ToString (), vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					Scaletable.Add(vals[ins], vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					break;
 				case "d":
-					Scaletable.Add(vals[ins].ToString (), double.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Scaletable.Add(vals[ins], double.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "f":
-					Scaletable.Add(vals[ins].ToString (), float.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Scaletable.Add(vals[ins], float.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "b":
-					Scaletable.Add(vals[ins].ToString (), bool.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Scaletable.Add(vals[ins], bool.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "g":
-					GameObject tempGO = GameObject.Find(vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					GameObject tempGO = GameObject.Find(vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					if(tempGO !=null){
-						Scaletable.Add (vals[ins], (GameObject)(tempGO));
+						Scaletable.Add (vals[ins], tempGO);
 					}
 					break;
 				default:
@@ -185,24 +185,24 @@ public class IB_MotionComicsConditional : IB_Base {
 			Rotatetable = new Hashtable ();
 			string[] vals = Params [Hashcount].Split (',');
 			for (int ins = 0; ins < vals.Length; ins=ins+2) {
-				string typeOfValue = vals[ins+1].ToString().Substring (0,1);
+				string typeOfValue = vals[ins+1].Substring (0,1);
 				switch (typeOfValue) {
 				case "s":
-					Rotatetable.Add(vals[ins].ToString (), vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					Rotatetable.Add(vals[ins], vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					break;
 				case "d":
-					Rotatetable.Add(vals[ins].ToString (), double.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Rotatetable.Add(vals[ins], double.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "f":
-					Rotatetable.Add(vals[ins].ToString (), float.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Rotatetable.Add(vals[ins], float.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "b":
-					Rotatetable.Add(vals[ins].ToString (), bool.Parse (vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1)));
+					Rotatetable.Add(vals[ins], bool.Parse (vals[ins+1].Substring (1,vals[ins+1].Length-1)));
 					break;
 				case "g":
-					GameObject tempGO = GameObject.Find(vals[ins+1].ToString().Substring (1,vals[ins+1].ToString().Length-1));
+					GameObject tempGO = GameObject.Find(vals[ins+1].Substring (1,vals[ins+1].Length-1));
 					if(tempGO !=null){
-						Rotatetable.Add (vals[ins], (GameObject)(tempGO));
+						Rotatetable.Add (vals[ins], tempGO);
 					}
 					break;
 				default:
@@ -261,8 +261,8 @@ public class IB_MotionComicsConditional : IB_Base {
 			}
 			if (_playSound){
 				if (ReadingScript.Titlesounds.ContainsKey(soundEffectClip)) {
-					A.clip = ReadingScript.Titlesounds[soundEffectClip];
-					A.Play ();
+					audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+					audioSource.Play ();
 				}
 			}
 			_ON = true;
@@ -312,8 +312,8 @@ public class IB_MotionComicsConditional : IB_Base {
 			}
 			if (_playSound){
 				if (ReadingScript.Titlesounds.ContainsKey(soundEffectClip)) {
-					A.clip = ReadingScript.Titlesounds[soundEffectClip];
-					A.Play ();
+					audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+					audioSource.Play ();
 				}
 			}
 			_ON = true;
@@ -323,7 +323,7 @@ public class IB_MotionComicsConditional : IB_Base {
 			gameObject.transform.localScale = origScale;
 			gameObject.transform.rotation = origRot;
 			if (_playSound) {
-				A.Stop ();
+				audioSource.Stop ();
 			}
 			if (_playAnim) {
 				animations.StopAndResetFrame ();		
@@ -340,7 +340,7 @@ public class IB_MotionComicsConditional : IB_Base {
 	protected override void Interact(int state){
 		base.Interact (state);
 		if (_playAnim && animations == null) {
-			animations = (tk2dAnimatedSprite)gameObject.GetComponent<tk2dAnimatedSprite>();		
+			animations = gameObject.GetComponent<tk2dAnimatedSprite>();		
 		}
 		if (state == 0) {
 			_ON = true;

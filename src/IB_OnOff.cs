@@ -16,13 +16,13 @@ public class IB_OnOff : IB_Base {
 	private Vector3 position;
 	private bool _playSound = false;
 	private string soundEffectClip;
-	private AudioSource A;
+	private AudioSource audioSource;
 	// Use this for initialization
 	protected override void Start () {
 		base.Start ();
 		// Fetched before getParameters, unlike the motion items, because every toggle uses the
 		// sprite.
-		animations = (tk2dAnimatedSprite)gameObject.GetComponent<tk2dAnimatedSprite>();
+		animations = gameObject.GetComponent<tk2dAnimatedSprite>();
 		getParameters ();
 	}
 	
@@ -72,9 +72,9 @@ public class IB_OnOff : IB_Base {
 		OffClip = Params [1];
 		if (Params.Count > 2) {
 			_playSound = true;
-			soundEffectClip = Params[2].ToString ();
+			soundEffectClip = Params[2];
 			gameObject.AddComponent<AudioSource>();
-			A = this.gameObject.GetComponent<AudioSource>();
+			audioSource = this.gameObject.GetComponent<AudioSource>();
 		}
 	}
 	
@@ -91,8 +91,8 @@ public class IB_OnOff : IB_Base {
 		}
 		if (_playSound) {
 			if (ReadingScript.Titlesounds.ContainsKey(soundEffectClip)) {
-				A.clip = ReadingScript.Titlesounds[soundEffectClip];
-				A.Play ();
+				audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+				audioSource.Play ();
 			}	
 		}
 		yield return null;

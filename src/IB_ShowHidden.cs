@@ -3,7 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// I b_ show hidden.
+/// Tap-toggled item that moves the object named in Params[0] to a new position and back, with
+/// this sprite's animation and a sound when asked for.
 /// </summary>
 public class IB_ShowHidden : IB_Base
 {
@@ -17,7 +18,7 @@ public class IB_ShowHidden : IB_Base
 	bool touchedObj;
 	Vector3 position;
 	bool _playSound = false;
-	AudioSource A;
+	AudioSource audioSource;
 	string soundEffectClip;
 	tk2dAnimatedSprite animations;
     bool _playAnim = false;
@@ -93,9 +94,9 @@ public class IB_ShowHidden : IB_Base
         }
         if (Params.Count > 5) {
             _playSound = true;
-            soundEffectClip = (Params[5].ToString());
+            soundEffectClip = Params[5];
             gameObject.AddComponent<AudioSource>();
-            A = GetComponent<AudioSource>();
+            audioSource = GetComponent<AudioSource>();
         }
     }
 
@@ -109,16 +110,16 @@ public class IB_ShowHidden : IB_Base
 				}
 				animations.Play();
 				if(_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip)){
-					A.clip = ReadingScript.Titlesounds[soundEffectClip];
-					A.Play();
+					audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+					audioSource.Play();
 				}
 				// Waits for the clip length, never less than 1 second, before moving the object,
 				// so the animation plays first.
 				yield return new WaitForSeconds(Mathf.Max(animations.ClipTimeSeconds, 1));
 			}
 			else if(_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip)){
-				A.clip = ReadingScript.Titlesounds[soundEffectClip];
-				A.Play();
+				audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+				audioSource.Play();
 			}
            
             // If HiddenObj was never found, this dereference throws.
@@ -131,13 +132,13 @@ public class IB_ShowHidden : IB_Base
 			if(_playAnim && animations != null){
                 animations.StopAndResetFrame();
 				if(_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip)){
-					A.clip = ReadingScript.Titlesounds[soundEffectClip];
-					A.Play();
+					audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+					audioSource.Play();
 				}
 			}
 			else if(_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip)){
-				A.clip = ReadingScript.Titlesounds[soundEffectClip];
-				A.Play();
+				audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+				audioSource.Play();
 			}
             _ON = false;
         }

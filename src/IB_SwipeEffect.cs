@@ -7,8 +7,8 @@ public class IB_SwipeEffect : IB_Base
 	bool _ON;
 	GameObject ActionObj;
 	string ActionObjName;
-	Vector3 HiddenoriginalPosition;
-	Vector3 HiddenNewPosition;
+	Vector3 originalPosition;
+	Vector3 newPosition;
 	Ray ray;
 	RaycastHit hit;
 	float startTime;
@@ -23,7 +23,7 @@ public class IB_SwipeEffect : IB_Base
 	float minSwipeDist = 250.0f;
 	float maxSwipeTime = 1.0f; 
 	bool _playSound = false;
-	AudioSource A;
+	AudioSource audioSource;
 	string soundEffectClip;
 	tk2dAnimatedSprite animations;
     bool _playAnim = false;
@@ -33,7 +33,7 @@ public class IB_SwipeEffect : IB_Base
 	{
 		base.Start ();
 		getParameters ();
-		HiddenoriginalPosition = this.gameObject.transform.position;
+		originalPosition = this.gameObject.transform.position;
 		if(ActionObj = GameObject.Find(ActionObjName)){
 			if(_playAnim == true) {
 				animations = ActionObj.GetComponent<tk2dAnimatedSprite>();
@@ -83,18 +83,17 @@ public class IB_SwipeEffect : IB_Base
 						if ((couldBeSwipe) && (swipeTime < maxSwipeTime) && (swipeDist > minSwipeDist))
 						{
 							// get the direction LEFT or RIGHT
-							//			magnitude will be the amount of screen pixels traveled
-							//				left would be -X magnitude, right would be +X magnitude
+							// -1 for left, +1 for right
 							float swipeDirection = Mathf.Sign(firstfinger.position.x - startPos.x);
 
 							if(swipeDirection == -1){
 								if(swipeDir == "L"){
-									StartCoroutine(ToggleHidden());
+									StartCoroutine(ToggleSwiped());
 								}
 							}
 							else{
 								if(swipeDir == "R"){
-									StartCoroutine(ToggleHidden());
+									StartCoroutine(ToggleSwiped());
 								}
 							}
 						}
@@ -111,14 +110,14 @@ public class IB_SwipeEffect : IB_Base
 	/// </summary>
 	void getParameters(){
 		swipeDir = (Params[0]);
-		HiddenNewPosition.x = float.Parse(Params[1]);
-		HiddenNewPosition.y = float.Parse(Params[2]);
-		HiddenNewPosition.z = float.Parse(Params[3]);
+		newPosition.x = float.Parse(Params[1]);
+		newPosition.y = float.Parse(Params[2]);
+		newPosition.z = float.Parse(Params[3]);
 		if (Params.Count > 4) {
 			_playSound = true;
-			soundEffectClip = (Params[4].ToString());
+			soundEffectClip = Params[4];
 			gameObject.AddComponent<AudioSource>();
-			A = GetComponent<AudioSource>();
+			audioSource = GetComponent<AudioSource>();
 		}
 		if (Params.Count > 5) {
 			_playAnim = true;
@@ -126,25 +125,25 @@ public class IB_SwipeEffect : IB_Base
 		}
 	}
 	
-	IEnumerator ToggleHidden(){
+	IEnumerator ToggleSwiped(){
 		if(_ON == false){
 			// Moves this object itself, not ActionObj; ActionObj only supplies the animation.
-			this.gameObject.transform.position = HiddenNewPosition;
+			this.gameObject.transform.position = newPosition;
 			if(_playAnim == true) {
 				// Throws if ActionObjName was not found at Start, since animations stays null.
 				animations.Play();
 			}
 			if(_playSound && ReadingScript.Titlesounds.ContainsKey(soundEffectClip)){
-				A.clip = ReadingScript.Titlesounds[soundEffectClip];
-				A.Play();
+				audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
+				audioSource.Play();
 			}
         }
 		else
 		{
-			this.gameObject.transform.position = HiddenoriginalPosition;
+			this.gameObject.transform.position = originalPosition;
 			if(_playSound){
 				
-				A.Stop();
+				audioSource.Stop();
 			}
 			if(_playAnim == true) {
 				animations.StopAndResetFrame();
@@ -161,7 +160,7 @@ public class IB_SwipeEffect : IB_Base
 		base.Interact (state);
 		if(state == 0){
 			_ON = true;
-			StartCoroutine(ToggleHidden());
+			StartCoroutine(ToggleSwiped());
 		}
 	}
 }

@@ -13,7 +13,7 @@ public class IB_Toggle : IB_Base
 	Vector3 position;
 	bool _playSound = false;
 	string soundEffectClip;
-	AudioSource A;
+	AudioSource audioSource;
 
 	protected override void Start ()
 	{
@@ -68,9 +68,9 @@ public class IB_Toggle : IB_Base
 		OnClip = (Params[0]);
 		if (Params.Count > 1) {
 			_playSound = true;
-			soundEffectClip = (Params [1].ToString ());
+			soundEffectClip = Params [1];
 			gameObject.AddComponent<AudioSource> ();
-			A = gameObject.GetComponent<AudioSource> ();
+			audioSource = gameObject.GetComponent<AudioSource> ();
 		}
 	}
 
@@ -89,8 +89,8 @@ public class IB_Toggle : IB_Base
 		}
 		// The sound plays on both on and off toggles.
 		if (_playSound && ReadingScript.Titlesounds.ContainsKey (soundEffectClip)) {
-			A.clip = ReadingScript.Titlesounds [soundEffectClip];
-			A.Play ();
+			audioSource.clip = ReadingScript.Titlesounds [soundEffectClip];
+			audioSource.Play ();
 		}
 		yield return null;
 	}

@@ -12,13 +12,11 @@ public class IB_ToggleSound : IB_Base
 	bool touchedObj;
 	Vector3 position;
 	string soundEffectClip;
-	AudioSource A;
+	AudioSource audioSource;
 	bool _AutoSound;
 
 	protected override void Start ()
 	{
-		// Parameters are read before base.Start so _Firsttouch set for auto sounds is already in
-		// place when the base runs.
 		getParameters ();
 		base.Start ();
 		ReadingScript RS = Camera.main.GetComponent<ReadingScript>();
@@ -72,9 +70,9 @@ public class IB_ToggleSound : IB_Base
 	/// </summary>
 	void getParameters ()
 	{
-		soundEffectClip = (Params [0].ToString ());
+		soundEffectClip = Params [0];
 		gameObject.AddComponent<AudioSource>();
-		A = GetComponent<AudioSource>();
+		audioSource = GetComponent<AudioSource>();
 		if(Params.Count > 1){
 			_AutoSound = bool.Parse(Params[1]);
 			if(_AutoSound){
@@ -89,16 +87,16 @@ public class IB_ToggleSound : IB_Base
 	IEnumerator Toggle(){
 		if(_ON == false){
 			if(ReadingScript.Titlesounds.ContainsKey(soundEffectClip)){
-				A.clip = ReadingScript.Titlesounds[soundEffectClip];
+				audioSource.clip = ReadingScript.Titlesounds[soundEffectClip];
 				// Loop is applied on every start so the configured flag always wins.
-				A.audio.loop = _Soundloop;
-				A.Play();
+				audioSource.audio.loop = _Soundloop;
+				audioSource.Play();
 			}
 			_ON = true;
 		}
 		else
 		{
-			A.Stop();
+			audioSource.Stop();
 			_ON = false;
 		}
 		yield return null;

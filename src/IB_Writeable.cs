@@ -29,8 +29,8 @@ public class IB_Writeable : IB_Base
 	}
 
 	IEnumerator createTrailmaker(){
-		// The TrailRenderer is added a frame later via a coroutine, both at start and after a
-		// reset.
+		// Adds the TrailRenderer at once (a coroutine runs to its first yield when started), both at
+		// start and after a reset.
 		trailmaker.AddComponent<TrailRenderer>();
 			yield return null;
 	}

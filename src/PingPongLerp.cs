@@ -14,8 +14,8 @@ public class PingPongLerp : MonoBehaviour {
 	// Use this for initialization
 	private IEnumerator Start () {
 
-        // Adds 0.01 to _Blend about every 0.01 s, at most once per frame; float drift can leave
-        // the last value slightly above 1.
+        // Adds 0.01 to _Blend about every 0.01 s, at most once per frame; the loop ends after it
+        // has set a value just above 1 (about 1.01).
         while (Bval <= 1) {
 
             Bval += 0.01f;
