@@ -108,9 +108,9 @@ public class LandingPage : MonoBehaviour
 			Resources.UnloadUnusedAssets();
 			// The materials are shared assets, so a blend left over from a night scene would
 			// otherwise carry over; both are reset here to start on the day shader.
-			M1.SetFloat("_Blend",0);//in CrossFade the shader is fading between day and night shader so in the start we need to make sure that the shader blend values are zero to see the day shader
+			M1.SetFloat("_Blend",0);//in PingPongLerp the shader is fading between day and night shader so in the start we need to make sure that the shader blend values are zero to see the day shader
 			Camera.main.backgroundColor = camcolor1;
-			M2.SetFloat("_Blend",0);//in CrossFade the shader is fading between day and night shader so in the start we need to make sure that the shader blend values are zero to see the day shader
+			M2.SetFloat("_Blend",0);//in PingPongLerp the shader is fading between day and night shader so in the start we need to make sure that the shader blend values are zero to see the day shader
 			
 			ElephantAnim = MyElephant.GetComponent<tk2dAnimatedSprite>();
 			TrailMaker.Stop();
@@ -369,17 +369,17 @@ public class LandingPage : MonoBehaviour
 			Arabic = PlayerPrefs.GetString("IsArabic")!=null && PlayerPrefs.GetString("IsArabic")!=string.Empty ? Convert.ToBoolean(PlayerPrefs.GetString("IsArabic")) : false;
 			Texture2D t = Arabic ? (Texture2D) Resources.Load("popups/noBooks_Ar") : (Texture2D) Resources.Load("popups/noBooks");       
 			GUI.DrawTexture(new Rect(256,266,t.width,t.height),t,ScaleMode.StretchToFill);
-			Texture2D t2=Arabic ? (Texture2D) Resources.Load("popups/GoToStore_Ar") : (Texture2D) Resources.Load("popups/GoToStore");
-			if(GUI.Button(new Rect(256+t.width/4,266+t.height*3/7,t2.width,t2.height),t2))
+			Texture2D storeButton=Arabic ? (Texture2D) Resources.Load("popups/GoToStore_Ar") : (Texture2D) Resources.Load("popups/GoToStore");
+			if(GUI.Button(new Rect(256+t.width/4,266+t.height*3/7,storeButton.width,storeButton.height),storeButton))
 			{
 				_EmptyMybooks = false;
 				try{
 				GameObject.Find("Main Camera").SendMessage("BooksEmpty");
 				}catch{}
 			}
-			Texture2D t3 = (Texture2D) Resources.Load("popups/eXit");
-			Rect t3rect = new Rect(256+(t.width - (t3.width*2 - 25)),266+(t3.height/2 -12),t3.width,t3.height);
-			if(GUI.Button(t3rect,t3))
+			Texture2D exitButton = (Texture2D) Resources.Load("popups/eXit");
+			Rect exitRect = new Rect(256+(t.width - (exitButton.width*2 - 25)),266+(exitButton.height/2 -12),exitButton.width,exitButton.height);
+			if(GUI.Button(exitRect,exitButton))
 			{
 				_EmptyMybooks = false;
 			}
@@ -404,9 +404,9 @@ public class LandingPage : MonoBehaviour
 			GUI.DrawTexture(new Rect(0,0,1280,800),(Texture2D)Resources.Load("popups/semitransparent"));
 			Texture2D t=(Texture2D)Resources.Load("popups/noBooks"+(Arabic ? "_Ar" : string.Empty));       
 			GUI.DrawTexture(new Rect(640-t.width/2,400 - t.height/2,t.width,t.height),t);
-			Texture2D three=(Texture2D)Resources.Load("popups/exit");
+			Texture2D exitButton=(Texture2D)Resources.Load("popups/exit");
 			GUI.skin=customGUISkin;
-			if(GUI.Button(new Rect(320+(t.width-(three.width+20)),286,three.width,three.height),three))
+			if(GUI.Button(new Rect(320+(t.width-(exitButton.width+20)),286,exitButton.width,exitButton.height),exitButton))
 			{
 				_NoBooksError=false;
 			}
@@ -419,9 +419,9 @@ public class LandingPage : MonoBehaviour
 			GUI.DrawTexture(new Rect(0,0,1280,800),(Texture2D)Resources.Load("popups/semitransparent"));
 			Texture2D t=(Texture2D)Resources.Load("popups/nointernetaccess"+(Arabic ? "_Ar" : string.Empty));       
 			GUI.DrawTexture(new Rect(640-t.width/2,400 - t.height/2,t.width,t.height),t);
-			Texture2D three=(Texture2D)Resources.Load("popups/exit");
+			Texture2D exitButton=(Texture2D)Resources.Load("popups/exit");
 			GUI.skin=customGUISkin;
-			if(GUI.Button(new Rect(320+(t.width-(three.width+10)),296,three.width,three.height),three))
+			if(GUI.Button(new Rect(320+(t.width-(exitButton.width+10)),296,exitButton.width,exitButton.height),exitButton))
 			{
 				_NoNetworkError=false;
 			}
@@ -450,7 +450,7 @@ public class LandingPage : MonoBehaviour
 				updating = string.Empty;
 				// The restore itself runs elsewhere, so cancelling only the local flag would leave
 				// it going; the message stops that coroutine too.
-				GameObject.Find("Main Camera").SendMessage("CancelRestoring");//sends message to stop the restoring coroutine in the MainScript
+				GameObject.Find("Main Camera").SendMessage("CancelRestoring");//sends message to stop the restoring coroutine in StoreLoader
 			}
 			GUI.Label (new Rect (320, 370, 800, 100),updating);
 			GUISizer.EndGUI();
@@ -461,7 +461,7 @@ public class LandingPage : MonoBehaviour
 		{
 			GUI.skin = customGUISkin;
 			Texture2D t =(Texture2D)Resources.Load("credits/aboutGarnebex"+(isArabic ? "AR" : string.Empty));
-			GUI.DrawTexture(new Rect(0,0,Screen.width,Screen.height),(Texture2D) t);
+			GUI.DrawTexture(new Rect(0,0,Screen.width,Screen.height),t);
 			GUISizer.BeginGUI ();
 			Texture2D web= (Texture2D)Resources.Load("credits/website");
 			if(GUI.Button(new Rect(182,400,web.width,web.height),web))
@@ -535,7 +535,7 @@ public class LandingPage : MonoBehaviour
 		else if(credits == CreditsStatus.TeamInfo)
 		{
 			Texture2D t =(Texture2D)Resources.Load("credits/credits"+(isArabic ? "AR" : string.Empty));
-			GUI.DrawTexture(new Rect(0,0,Screen.width,Screen.height),(Texture2D) t);
+			GUI.DrawTexture(new Rect(0,0,Screen.width,Screen.height),t);
 			Texture2D exitm=(Texture2D)Resources.Load("credits/exit");
 			GUISizer.BeginGUI ();
 			if(GUI.Button(new Rect(1280-exitm.width-5,5,exitm.width,exitm.height),exitm))
@@ -690,24 +690,24 @@ public class LandingPage : MonoBehaviour
 		// Covers are fetched alongside the layout; DownloadTexture looks books up by name and
 		// assigns the cover once it arrives.
 		StartCoroutine(DownloadTexture());
-		int numofbooks = 0;
+		int booksInRow = 0;
 		GameObject booksobj = new GameObject("Books");
 		booksobj.transform.position = GameObject.Find("MyBooksPos").transform.position;
 		GameObject row = new GameObject("row");
 		row.transform.parent = booksobj.transform;
-		// Books are laid out three per row; numofbooks wraps to 0 after the third, which starts a
+		// Books are laid out three per row; booksInRow wraps to 0 after the third, which starts a
 		// new "RowN" object on the next pass.
 		for(int b=0;b<OwnedBooks.ownedbooks.Count;b++)
 		{
 			//Create Another row
-			if(numofbooks == 0)
+			if(booksInRow == 0)
 			{
 				row = new GameObject("Row" + numofrows);
 				row.transform.parent = booksobj.transform;
 				row.transform.position = GameObject.Find("MyBooksPos").transform.position;
 				numofrows++;
 			}
-			if(numofbooks<3)
+			if(booksInRow<3)
 			{
 				GameObject bookprefobj=(GameObject)Instantiate(BookPrefObj);
 				bookprefobj.GetComponent<Book>().SceneName=OwnedBooks.ownedbooks[b].SceneName;
@@ -721,23 +721,23 @@ public class LandingPage : MonoBehaviour
                 bookprefobj.name = OwnedBooks.ownedbooks[b].name;
 				// Columns sit 10 units apart starting 13 units left of the anchor, so the three
 				// books land at x-13, x-3 and x+7.
-				bookprefobj.transform.position= new Vector3(GameObject.Find("MyBooksPos").transform.position.x+(numofbooks*10)-13,GameObject.Find("MyBooksPos").transform.position.y,-1);
+				bookprefobj.transform.position= new Vector3(GameObject.Find("MyBooksPos").transform.position.x+(booksInRow*10)-13,GameObject.Find("MyBooksPos").transform.position.y,-1);
 				Debug.Log (OwnedBooks.ownedbooks[b].isdownloading);
 				// A book that is still downloading is greyed out, shows the localized downloading
 				// label, and has its collider disabled so it can't be opened.
 				if(OwnedBooks.ownedbooks[b].isdownloading)
 				{
 					bookprefobj.renderer.material.color = new Color(0.5f,0.5f,0.5f);
-					GameObject Downloadingobj=((GameObject)bookprefobj.transform.FindChild("Downloading").gameObject);
+					GameObject Downloadingobj=bookprefobj.transform.FindChild("Downloading").gameObject;
 					Downloadingobj.GetComponent<MeshRenderer>().enabled=true;
 					Arabic = PlayerPrefs.GetString("IsArabic")!=null && PlayerPrefs.GetString("IsArabic")!=string.Empty ? Convert.ToBoolean(PlayerPrefs.GetString("IsArabic")) : false;
 					Downloadingobj.renderer.material.mainTexture = (Texture2D) Resources.Load("downloading/download"+(Arabic ? "AR" : "EN"));
 					bookprefobj.GetComponent<BoxCollider>().enabled = false;
 				}
 				bookprefobj.transform.parent = row.transform;
-				numofbooks++;
-				if(numofbooks==3)
-					numofbooks=0;
+				booksInRow++;
+				if(booksInRow==3)
+					booksInRow=0;
 				
 			}
 		}
@@ -776,8 +776,8 @@ public class LandingPage : MonoBehaviour
 		}
 		CycleStart = CelestialBody.transform.position;
 		CycleEnd = NextcelestialBody.transform.position;
-		// The outgoing body sinks for 3 seconds while the sky colour, shader blend and music fade
-		// over the same span.
+		// The outgoing body sinks for 3 seconds while the music fades over the same span; the sky
+		// colour and shader blend change over the first 1.5 seconds (PingPongLerp).
 		iTween.MoveBy(CelestialBody, iTween.Hash("Y",CelestialMarker.transform.position.y,"time",3.0f,"easetype","easeInOutSine"));
 		StartCoroutine(this.PingPongLerp());
 		StartCoroutine(CrossFade(CurrAS,NexAS,3.0f));
@@ -900,16 +900,16 @@ public class LandingPage : MonoBehaviour
         while(_settingsWorking)
         yield break;
         _settingsWorking = true;
-        GameObject children = (GameObject) therock.transform.FindChild("SettingsON").gameObject;
+        GameObject settingsOn = therock.transform.FindChild("SettingsON").gameObject;
 			if(therock.renderer.enabled == true)
 			{
 
 				therock.renderer.enabled = false;
-                children.SetActive(true);
+                settingsOn.SetActive(true);
 			}
 			else
 			{
-                children.SetActive(false);
+                settingsOn.SetActive(false);
 
                 therock.renderer.enabled = true;
 			}
@@ -964,11 +964,11 @@ public class LandingPage : MonoBehaviour
 		bool Arabic = PlayerPrefs.GetString("IsArabic")!=null && PlayerPrefs.GetString("IsArabic")!=string.Empty ? Convert.ToBoolean(PlayerPrefs.GetString("IsArabic")) : false;
 		Mute = PlayerPrefs.GetString("IsMute")!=null && PlayerPrefs.GetString("IsMute")!=string.Empty ? Convert.ToBoolean(PlayerPrefs.GetString("IsMute")) : false;
 
-		tk2dSprite store = ((GameObject)loadingpage.transform.FindChild("StorePicket").gameObject).GetComponent<tk2dSprite>();
-		tk2dSprite books=((GameObject)loadingpage.transform.FindChild("BooksPicket").gameObject).GetComponent<tk2dSprite>();
-		tk2dSprite back=((GameObject)loadingpage.transform.FindChild("Back").gameObject).GetComponent<tk2dSprite>();
-		tk2dSprite exit=((GameObject)loadingpage.transform.FindChild("ExitScroll").gameObject).GetComponent<tk2dSprite>();
-		tk2dSprite restore =((GameObject)loadingpage.transform.FindChild("Restore").gameObject).GetComponent<tk2dSprite>();
+		tk2dSprite store = loadingpage.transform.FindChild("StorePicket").gameObject.GetComponent<tk2dSprite>();
+		tk2dSprite books=loadingpage.transform.FindChild("BooksPicket").gameObject.GetComponent<tk2dSprite>();
+		tk2dSprite back=loadingpage.transform.FindChild("Back").gameObject.GetComponent<tk2dSprite>();
+		tk2dSprite exit=loadingpage.transform.FindChild("ExitScroll").gameObject.GetComponent<tk2dSprite>();
+		tk2dSprite restore =loadingpage.transform.FindChild("Restore").gameObject.GetComponent<tk2dSprite>();
 		back.spriteId = back.GetSpriteIdByName(Arabic ? "DayBackAr" : "Day_Back");
 		books.spriteId = books.GetSpriteIdByName(Arabic ? "night and dayArabic-31" : "DayBooks");
 		store.spriteId = store.GetSpriteIdByName(Arabic ? "night and dayArabic-32" : "DayStore");
@@ -1052,13 +1052,13 @@ public class LandingPage : MonoBehaviour
 			yield return null;
 		}
 	}
-	IEnumerator CloudMover(GameObject NewCloud, GameObject Mto)
+	IEnumerator CloudMover(GameObject NewCloud, GameObject destination)
 	{
 		float time = UnityEngine.Random.Range(30.0f,40.0f);
 		// Each crossing ends by calling CloudGenerator again through onComplete, so one cloud
 		// loops forever between the two boundaries, starting from a random side each time with a
 		// 30 to 40 second trip.
-		iTween.MoveTo(NewCloud,iTween.Hash("x",Mto.transform.position.x,"time",time,"easetype","easeInOutSine","onComplete","CloudGenerator","onCompleteTarget",gameObject));
+		iTween.MoveTo(NewCloud,iTween.Hash("x",destination.transform.position.x,"time",time,"easetype","easeInOutSine","onComplete","CloudGenerator","onCompleteTarget",gameObject));
 		yield return null;
 	}
 	IEnumerator CrossFade(AudioSource a1, AudioSource a2, float duration)
