@@ -40,12 +40,12 @@ namespace com.soomla.unity
         private Vector2 pos;
         private int col = 0;
         private int row = 0;
-        private float scaleY, scaleX;
+        private float drawY, scaleX;
         private Resolution BackupResolution;
         private float productSize, totalHeight, ExtraHeight;
         private Color backupColor;
         private Vector3 colorval;
-        private Color c;
+        private Color nameColor;
         private int backupfontsize;
         private bool sendingreq;
         private GUISkin customGUISkin;
@@ -71,14 +71,14 @@ namespace com.soomla.unity
         private Ray ray;
         private RaycastHit hit;
         /*
-        ** ISSTORE: the player can navigate through the book store
-        ** PACKAGESSTORE: when player clicks coins, he is navigated to the AddCoins page
+        ** IsStore: the player can navigate through the book store
+        ** IsCoinPage: when player clicks coins, he is navigated to the AddCoins page
         */
         public Status status = Status.IsIntitStore;
         private bool _storeloading = false, AfterDetails, coinpageisrunning= false, loadingpageisrunning = false, storeisrunning = false, _startdownloading = false;
         private Dictionary<int, Book> books;
         private int clickedbook = -1;
-        private string s = string.Empty;
+        private string featuresText = string.Empty;
         public static StoreLoader instance = null;
         public static ExampleEventHandler handler;
         private bool isrestore = false, startrestore = false;
@@ -346,9 +346,9 @@ namespace com.soomla.unity
                         GUI.DrawTexture(new Rect(0, 0, fullresvector.x, fullresvector.y), (Texture2D)Resources.Load("popups/semitransparent"));
                         Texture2D dataMobile = IsArabic ? (Texture2D)Resources.Load("popups/dataMobile_Ar") : (Texture2D)Resources.Load("popups/dataMobile");
                         GUI.DrawTexture(new Rect(resvector.x / 3, resvector.y / 3, dataMobile.width, dataMobile.height), dataMobile);
-                        Texture2D okose = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
-                        Rect buttonRect = new Rect((resvector.x / 3) + (dataMobile.width / 4), (resvector.y / 3) + (dataMobile.height * 4 / 7), okose.width, okose.height);
-                        GUI.DrawTexture(buttonRect, okose);
+                        Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
+                        Rect buttonRect = new Rect((resvector.x / 3) + (dataMobile.width / 4), (resvector.y / 3) + (dataMobile.height * 4 / 7), ok.width, ok.height);
+                        GUI.DrawTexture(buttonRect, ok);
                         if (GUI.Button(buttonRect, string.Empty))
                         {
                             msgtype = MsgTypes.none;
@@ -357,7 +357,7 @@ namespace com.soomla.unity
                             StartCoroutine(InitStore());
                         }
                         Texture2D cancel = IsArabic ? (Texture2D)Resources.Load("popups/cancel_Ar") : (Texture2D)Resources.Load("popups/cancel");
-                        buttonRect = new Rect((resvector.x / 3) + (dataMobile.width / 4) + (okose.width + 10), (resvector.y / 3) + (dataMobile.height * 4 / 7), cancel.width, cancel.height);
+                        buttonRect = new Rect((resvector.x / 3) + (dataMobile.width / 4) + (ok.width + 10), (resvector.y / 3) + (dataMobile.height * 4 / 7), cancel.width, cancel.height);
                         GUI.DrawTexture(buttonRect, cancel);
                         if (GUI.Button(buttonRect, string.Empty))
                         {
@@ -507,8 +507,8 @@ namespace com.soomla.unity
                     StoreInventory.BuyItem(b.item_id);
                     try
                     {
-                        Book bo = OwnedBooks.ownedbooks.Where(bbb => bbb.id == b.id).First();
-                        bo.Demo = false;
+                        Book ownedBook = OwnedBooks.ownedbooks.Where(owned => owned.id == b.id).First();
+                        ownedBook.Demo = false;
                         HelperClass.SerializeOwnedBooks(SystemInfo.deviceUniqueIdentifier);
                     }
                     catch { }
@@ -523,8 +523,8 @@ namespace com.soomla.unity
                 {
                     try
                     {
-                        Book bo = OwnedBooks.ownedbooks.Where(bbb => bbb.id == b.id).First();
-                        books[b.id].Demo = bo.Demo;
+                        Book ownedBook = OwnedBooks.ownedbooks.Where(owned => owned.id == b.id).First();
+                        books[b.id].Demo = ownedBook.Demo;
                     }
                     catch
                     {
@@ -569,7 +569,7 @@ namespace com.soomla.unity
                         books[id].progressText = "(" + (i + 1) + "/" + scenenames.Count + "): " + (www.progress * 100).ToString("F1") + " %";
                         try
                         {
-                            Book b = OwnedBooks.ownedbooks.Where(bbb => bbb.id == id).First();
+                            Book b = OwnedBooks.ownedbooks.Where(owned => owned.id == id).First();
                             b.isdownloading = true;
                             b.progressText = books[id].progressText;
                             b.progress = books[id].progress;
@@ -627,7 +627,7 @@ namespace com.soomla.unity
             string xmlPath = Application.persistentDataPath + "/" + FolderName + "/XML.xml";
             if (!Directory.Exists(Application.persistentDataPath + "/" + FolderName))
                 Directory.CreateDirectory(Application.persistentDataPath + "/" + FolderName);
-            XmlDocument TitleList1 = new XmlDocument();
+            XmlDocument bookXml = new XmlDocument();
             if (!File.Exists(xmlPath))
             {
                 string url = "http://comics-store.example/Store/ComicsBundles/Android/" + FolderName + "/" + "XML.xml";
@@ -635,8 +635,8 @@ namespace com.soomla.unity
                 yield return www;
                 if (www.error == null)
                 {
-                    TitleList1.LoadXml(www.text);
-                    TitleList1.Save(xmlPath);
+                    bookXml.LoadXml(www.text);
+                    bookXml.Save(xmlPath);
                 }
                 else
                 {
@@ -670,7 +670,7 @@ namespace com.soomla.unity
             yield return Request;
             if (Request.error == null)
             {
-                DiscountCode Discount = JsonReader.Deserialize<DiscountCode>(Request.text.ToString());
+                DiscountCode Discount = JsonReader.Deserialize<DiscountCode>(Request.text);
                 books[Discount.BookID].Discount = Discount.Amount;
                 IsMessage = true;
                 sendingreq = false;
@@ -710,7 +710,7 @@ namespace com.soomla.unity
 
             if (Request.error == null)
             {
-                User[] UserBooks = JsonReader.Deserialize<User[]>(Request.text.ToString());
+                User[] UserBooks = JsonReader.Deserialize<User[]>(Request.text);
                 foreach (User b in UserBooks)
                 {
                     if (!isrestore)
@@ -753,7 +753,7 @@ namespace com.soomla.unity
             yield return Request;
             if (Request.error == null)
             {
-                XMLData[] xml = JsonReader.Deserialize<XMLData[]>(Request.text.ToString());
+                XMLData[] xml = JsonReader.Deserialize<XMLData[]>(Request.text);
                 float oldxmlver = 0, oldappver = 0;
                 try
                 {
@@ -808,7 +808,7 @@ namespace com.soomla.unity
                     book.Commingsoon = Convert.ToBoolean(LoadXmlData.Decrypt(node.SelectSingleNode("Commingsoon").InnerText));
                     try
                     {
-                        Book b = OwnedBooks.ownedbooks.Where(bbb => bbb.id == book.id).First();
+                        Book b = OwnedBooks.ownedbooks.Where(owned => owned.id == book.id).First();
                         book.Demo = b.Demo;
                     }
                     catch
@@ -866,7 +866,7 @@ namespace com.soomla.unity
                         entry.Value.Cover = www.texture;
                         try
                         {
-                            Book b = OwnedBooks.ownedbooks.Where(bbb => bbb.id == entry.Value.id).First();
+                            Book b = OwnedBooks.ownedbooks.Where(owned => owned.id == entry.Value.id).First();
                             b.Cover = www.texture;
                         }
                         catch { }
@@ -875,7 +875,7 @@ namespace com.soomla.unity
                             if (!Directory.Exists(Application.persistentDataPath + "/" + entry.Value.SceneName))
                                 Directory.CreateDirectory(Application.persistentDataPath + "/" + entry.Value.SceneName);
                             byte[] bytes = www.texture.EncodeToPNG();
-                            File.WriteAllBytes(Application.persistentDataPath + "/" + entry.Value.SceneName + "/Cover.png", www.texture.EncodeToPNG());
+                            File.WriteAllBytes(Application.persistentDataPath + "/" + entry.Value.SceneName + "/Cover.png", bytes);
                         }
                         catch { }
                     }
@@ -891,7 +891,7 @@ namespace com.soomla.unity
                         entry.Value.Cover = tex2D;
                         try
                         {
-                            Book b = OwnedBooks.ownedbooks.Where(bbb => bbb.id == entry.Value.id).First();
+                            Book b = OwnedBooks.ownedbooks.Where(owned => owned.id == entry.Value.id).First();
                             b.Cover = tex2D;
                         }
                         catch { }
@@ -908,7 +908,7 @@ namespace com.soomla.unity
             productSize = Screen.width * (0.3f); totalHeight = (books.Count + 2) / 3 * productSize + pos.y * 3; ExtraHeight = (IsDetailedView ? DetailsHeight : 0.0f);
             backupfontsize = GUI.skin.label.fontSize;
             backupColor = GUI.color;
-            c = new Color(148.0f / 255, 88.0f / 255, 39.0f / 255);
+            nameColor = new Color(148.0f / 255, 88.0f / 255, 39.0f / 255);
             #endregion
             #region "MessageBar"
             if (IsMessage)
@@ -943,14 +943,14 @@ namespace com.soomla.unity
                 if (msgtype == MsgTypes.EnterCode)
                 {
                     Texture2D enterCode = IsArabic ? (Texture2D)Resources.Load("popups/discountcode/enterCode_Ar") : (Texture2D)Resources.Load("popups/discountcode/enterCode");
-                    Texture2D okose = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
-                    if (GUI.Button(new Rect((resvector.x / 3) + (enterCode.width / 4), (resvector.y / 3) + (enterCode.height * 4 / 7), okose.width, okose.height), string.Empty) && !sendingreq)
+                    Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
+                    if (GUI.Button(new Rect((resvector.x / 3) + (enterCode.width / 4), (resvector.y / 3) + (enterCode.height * 4 / 7), ok.width, ok.height), string.Empty) && !sendingreq)
                     {
                         soundsource.Play();
                         StartCoroutine(applydiscountcode(stringToEdit));
                     }
                     Texture2D cancelatlast = IsArabic ? (Texture2D)Resources.Load("popups/cancel_Ar") : (Texture2D)Resources.Load("popups/cancel");
-                    if (GUI.Button(new Rect((resvector.x / 3) + (enterCode.width / 4) + (okose.width + 10), (resvector.y / 3) + (enterCode.height * 4 / 7), cancelatlast.width, cancelatlast.height), string.Empty) && !sendingreq)
+                    if (GUI.Button(new Rect((resvector.x / 3) + (enterCode.width / 4) + (ok.width + 10), (resvector.y / 3) + (enterCode.height * 4 / 7), cancelatlast.width, cancelatlast.height), string.Empty) && !sendingreq)
                     {
                         soundsource.Play();
                         msgtype = MsgTypes.none;
@@ -963,15 +963,15 @@ namespace com.soomla.unity
                 {
                     GUI.skin = customGUISkin;
                     Texture2D er = IsArabic ? (Texture2D)Resources.Load("popups/discountcode/wrongCode_Ar") : (Texture2D)Resources.Load("popups/discountcode/wrongCode");
-                    Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/retry_Ar") : (Texture2D)Resources.Load("popups/retry");
-                    if (GUI.Button(new Rect((resvector.x / 3) + (er.width / 4), (resvector.y / 3) + (er.height * 4 / 7), ok.width, ok.height), string.Empty))
+                    Texture2D tryagain = IsArabic ? (Texture2D)Resources.Load("popups/retry_Ar") : (Texture2D)Resources.Load("popups/retry");
+                    if (GUI.Button(new Rect((resvector.x / 3) + (er.width / 4), (resvector.y / 3) + (er.height * 4 / 7), tryagain.width, tryagain.height), string.Empty))
                     {
                         soundsource.Play();
                         stringToEdit = string.Empty;
                         msgtype = MsgTypes.EnterCode;
                     }
                     Texture2D cancel = IsArabic ? (Texture2D)Resources.Load("popups/cancel_Ar") : (Texture2D)Resources.Load("popups/cancel");
-                    if (GUI.Button(new Rect((resvector.x / 3) + (er.width / 4) + ok.width + 10, (resvector.y / 3) + (er.height * 4 / 7), cancel.width, cancel.height), string.Empty))
+                    if (GUI.Button(new Rect((resvector.x / 3) + (er.width / 4) + tryagain.width + 10, (resvector.y / 3) + (er.height * 4 / 7), cancel.width, cancel.height), string.Empty))
                     {
                         soundsource.Play();
                         msgtype = MsgTypes.none;
@@ -984,8 +984,8 @@ namespace com.soomla.unity
                 {
                     GUI.skin = customGUISkin;
                     Texture2D saved = IsArabic ? (Texture2D)Resources.Load("popups/discountcode/codeActivated_Ar") : (Texture2D)Resources.Load("popups/discountcode/codeActivated");
-                    Texture2D cancel = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
-                    if (GUI.Button(new Rect((resvector.x / 3) + (saved.width / 3), (resvector.y / 3) + (saved.height * 4 / 7), cancel.width, cancel.height), string.Empty))
+                    Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
+                    if (GUI.Button(new Rect((resvector.x / 3) + (saved.width / 3), (resvector.y / 3) + (saved.height * 4 / 7), ok.width, ok.height), string.Empty))
                     {
                         soundsource.Play();
                         msgtype = MsgTypes.none;
@@ -998,8 +998,8 @@ namespace com.soomla.unity
                 {
                     GUI.skin = customGUISkin;
                     Texture2D dataMobile = IsArabic ? (Texture2D)Resources.Load("popups/dataMobile_Ar") : (Texture2D)Resources.Load("popups/dataMobile");
-                    Texture2D okose = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
-                    if (GUI.Button(new Rect((resvector.x / 3) + (dataMobile.width / 4), (resvector.y / 3) + (dataMobile.height * 4 / 7), okose.width, okose.height), string.Empty))
+                    Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
+                    if (GUI.Button(new Rect((resvector.x / 3) + (dataMobile.width / 4), (resvector.y / 3) + (dataMobile.height * 4 / 7), ok.width, ok.height), string.Empty))
                     {
                         soundsource.Play();
                         _startdownloading = true;
@@ -1016,7 +1016,7 @@ namespace com.soomla.unity
                             bool origdemo = false;
                             try
                             {
-                                Book b = OwnedBooks.ownedbooks.Where(bbb => bbb.id == books[DownloadingBook].id).First();
+                                Book b = OwnedBooks.ownedbooks.Where(owned => owned.id == books[DownloadingBook].id).First();
                                 origdemo = b.Demo;
                             }
                             catch { }
@@ -1024,7 +1024,7 @@ namespace com.soomla.unity
                             books[DownloadingBook].Demo = false;
                             try
                             {
-                                Book b = OwnedBooks.ownedbooks.Where(bbb => bbb.id == books[DownloadingBook].id).First();
+                                Book b = OwnedBooks.ownedbooks.Where(owned => owned.id == books[DownloadingBook].id).First();
                                 b.Demo = origdemo;
                             }
                             catch { }
@@ -1033,7 +1033,7 @@ namespace com.soomla.unity
                         StartCoroutine(BuyBook(books[DownloadingBook]));
                     }
                     Texture2D cancel = IsArabic ? (Texture2D)Resources.Load("popups/cancel_Ar") : (Texture2D)Resources.Load("popups/cancel");
-                    if (GUI.Button(new Rect((resvector.x / 3) + (dataMobile.width / 4) + okose.width + 10, (resvector.y / 3) + (dataMobile.height * 4 / 7), cancel.width, cancel.height), string.Empty))
+                    if (GUI.Button(new Rect((resvector.x / 3) + (dataMobile.width / 4) + ok.width + 10, (resvector.y / 3) + (dataMobile.height * 4 / 7), cancel.width, cancel.height), string.Empty))
                     {
                         DBClicked = -1;
                         BClicked = -1;
@@ -1077,8 +1077,8 @@ namespace com.soomla.unity
                 {
                     GUI.skin = customGUISkin;
                     Texture2D buycoins = IsArabic ? (Texture2D)Resources.Load("popups/buycoins_Ar") : (Texture2D)Resources.Load("popups/buycoins");
-                    Texture2D okose = IsArabic ? (Texture2D)Resources.Load("popups/retry_Ar") : (Texture2D)Resources.Load("popups/retry");
-                    if (GUI.Button(new Rect((resvector.x / 3) + (buycoins.width / 4), (resvector.y / 3) + (buycoins.height * 4 / 7), okose.width, okose.height), string.Empty))
+                    Texture2D tryagain = IsArabic ? (Texture2D)Resources.Load("popups/retry_Ar") : (Texture2D)Resources.Load("popups/retry");
+                    if (GUI.Button(new Rect((resvector.x / 3) + (buycoins.width / 4), (resvector.y / 3) + (buycoins.height * 4 / 7), tryagain.width, tryagain.height), string.Empty))
                     {
                         soundsource.Play();
                         msgtype = MsgTypes.none;
@@ -1087,7 +1087,7 @@ namespace com.soomla.unity
                         status = Status.IsCoinPage;
                     }
                     Texture2D cancelatlast = IsArabic ? (Texture2D)Resources.Load("popups/cancel_Ar") : (Texture2D)Resources.Load("popups/cancel");
-                    if (GUI.Button(new Rect((resvector.x / 3) + (buycoins.width / 4) + okose.width + 10, (resvector.y / 3) + (buycoins.height * 4 / 7), cancelatlast.width, cancelatlast.height), string.Empty))
+                    if (GUI.Button(new Rect((resvector.x / 3) + (buycoins.width / 4) + tryagain.width + 10, (resvector.y / 3) + (buycoins.height * 4 / 7), cancelatlast.width, cancelatlast.height), string.Empty))
                     {
                         soundsource.Play();
                         msgtype = MsgTypes.none;
@@ -1104,14 +1104,14 @@ namespace com.soomla.unity
             {
                 #region "downloadbox"
                 Texture2D whitecontainer = Resources.Load("Store/ClickedBookBG1") as Texture2D;
-                Texture2D interface2 = Resources.Load("Store/" + ((DownloadedBefore(entry.Value.id) && !entry.Value.Demo) ? "ClickedReadB" : ((entry.Value.price - entry.Value.Discount) <= 0 ? "FreeAction" : "ClickedBuyB")) + (IsArabic ? "_Ar" : string.Empty)) as Texture2D;
+                Texture2D pressedbuy = Resources.Load("Store/" + ((DownloadedBefore(entry.Value.id) && !entry.Value.Demo) ? "ClickedReadB" : ((entry.Value.price - entry.Value.Discount) <= 0 ? "FreeAction" : "ClickedBuyB")) + (IsArabic ? "_Ar" : string.Empty)) as Texture2D;
                 Texture2D unpressedbuy = Resources.Load("Store/" + ((DownloadedBefore(entry.Value.id) && !entry.Value.Demo) ? "ReadB" : ((entry.Value.price - entry.Value.Discount) <= 0 ? "Free" : "BuyB")) + (IsArabic ? "_Ar" : string.Empty)) as Texture2D;
                 Texture2D demo_pressed = (IsArabic ? Resources.Load("Store/DemoAction_Ar") : Resources.Load("Store/DemoAction")) as Texture2D;
                 Texture2D demo_unpressed = (IsArabic ? Resources.Load("Store/Demo_Ar") : Resources.Load("Store/Demo")) as Texture2D;
                 Texture2D cover = entry.Value.Cover == null ? (Texture2D)Resources.Load("covers/garnebex" + (IsArabic ? "_Ar" : string.Empty)) : entry.Value.Cover;
                 GUI.skin = customGUISkin;
-                scaleY = AfterDetails && row > selectedrow ? ExtraHeight + (pos.y + (vpadding + 2) + ((cover.height * 2 / 5) + (row * whitecontainer.height))) : pos.y + (vpadding + 2) + ((cover.height * 2 / 5) + (row * whitecontainer.height));
-                Rect buy_button_rect = new Rect(pos.x + (hpadding - 5) + (col * (whitecontainer.width)), scaleY, unpressedbuy.width, unpressedbuy.height);
+                drawY = AfterDetails && row > selectedrow ? ExtraHeight + (pos.y + (vpadding + 2) + ((cover.height * 2 / 5) + (row * whitecontainer.height))) : pos.y + (vpadding + 2) + ((cover.height * 2 / 5) + (row * whitecontainer.height));
+                Rect buy_button_rect = new Rect(pos.x + (hpadding - 5) + (col * (whitecontainer.width)), drawY, unpressedbuy.width, unpressedbuy.height);
                 if (!entry.Value.Commingsoon)
                 {
                     if (GUI.Button(new Rect(buy_button_rect.x + buy_button_rect.width + 2, buy_button_rect.y, buy_button_rect.width, buy_button_rect.height), string.Empty))
@@ -1168,7 +1168,7 @@ namespace com.soomla.unity
                                     bool origdemo = false;
                                     try
                                     {
-                                        Book b = OwnedBooks.ownedbooks.Where(bbb => bbb.id == entry.Value.id).First();
+                                        Book b = OwnedBooks.ownedbooks.Where(owned => owned.id == entry.Value.id).First();
                                         origdemo = b.Demo;
                                     }
                                     catch { }
@@ -1176,7 +1176,7 @@ namespace com.soomla.unity
                                     entry.Value.Demo = false;
                                     try
                                     {
-                                        Book b = OwnedBooks.ownedbooks.Where(bbb => bbb.id == entry.Value.id).First();
+                                        Book b = OwnedBooks.ownedbooks.Where(owned => owned.id == entry.Value.id).First();
                                         b.Demo = origdemo;
                                     }
                                     catch { }
@@ -1188,10 +1188,10 @@ namespace com.soomla.unity
                     }
                 }
                 Texture2D whitebg = Resources.Load("Store/BookBG1") as Texture2D;
-                scaleY = AfterDetails && row > selectedrow ? ExtraHeight + (pos.y + (row * whitecontainer.height)) : pos.y + (row * whitecontainer.height);
-                Rect NBR = new Rect(pos.x + (col * (whitecontainer.width)), scaleY, whitecontainer.width, whitecontainer.height);
-                GUI.DrawTexture(NBR, entry.Value.id == clickedbook ? whitecontainer : whitebg, ScaleMode.StretchToFill);
-                if (GUI.Button(NBR, string.Empty))
+                drawY = AfterDetails && row > selectedrow ? ExtraHeight + (pos.y + (row * whitecontainer.height)) : pos.y + (row * whitecontainer.height);
+                Rect bookRect = new Rect(pos.x + (col * (whitecontainer.width)), drawY, whitecontainer.width, whitecontainer.height);
+                GUI.DrawTexture(bookRect, entry.Value.id == clickedbook ? whitecontainer : whitebg, ScaleMode.StretchToFill);
+                if (GUI.Button(bookRect, string.Empty))
                 {
                     if (!IsMessage)
                         if (entry.Value.Active)
@@ -1210,19 +1210,19 @@ namespace com.soomla.unity
                             }
                         }
                 }
-                scaleY = AfterDetails && row > selectedrow ? ExtraHeight + pos.y + (vpadding) + (row * whitecontainer.height) : pos.y + (vpadding) + (row * whitecontainer.height);
+                drawY = AfterDetails && row > selectedrow ? ExtraHeight + pos.y + (vpadding) + (row * whitecontainer.height) : pos.y + (vpadding) + (row * whitecontainer.height);
                 #region "Cover"
-                GUI.DrawTexture(new Rect(pos.x + hpadding + (col * (whitecontainer.width)), scaleY, (cover.width * 2 / 5), (cover.height * 2 / 5)), cover);
+                GUI.DrawTexture(new Rect(pos.x + hpadding + (col * (whitecontainer.width)), drawY, (cover.width * 2 / 5), (cover.height * 2 / 5)), cover);
                 if (entry.Value.Commingsoon)
                 {
-                    scaleY = scaleY + ((cover.height * 2 / 5) - (vpadding * 3 / 2));
+                    drawY = drawY + ((cover.height * 2 / 5) - (vpadding * 3 / 2));
                     Texture2D comingSoon = Resources.Load("covers/comingSoon" + (IsArabic ? "_Ar" : string.Empty)) as Texture2D;
-                    GUI.DrawTexture(new Rect(pos.x + (hpadding - 3) + (col * (whitecontainer.width)), scaleY, (comingSoon.width * 7 / 16), (comingSoon.height * 2 / 5)), comingSoon);
+                    GUI.DrawTexture(new Rect(pos.x + (hpadding - 3) + (col * (whitecontainer.width)), drawY, (comingSoon.width * 7 / 16), (comingSoon.height * 2 / 5)), comingSoon);
                 }
                 #endregion
                 #endregion
                 #region "DownloadUI"
-                scaleY = AfterDetails && row > selectedrow ? ExtraHeight + (pos.y + (vpadding + 2) + ((cover.height * 2 / 5) + (row * whitecontainer.height))) : pos.y + (vpadding + 2) + ((cover.height * 2 / 5) + (row * whitecontainer.height));
+                drawY = AfterDetails && row > selectedrow ? ExtraHeight + (pos.y + (vpadding + 2) + ((cover.height * 2 / 5) + (row * whitecontainer.height))) : pos.y + (vpadding + 2) + ((cover.height * 2 / 5) + (row * whitecontainer.height));
                 if (!entry.Value.Commingsoon)
                 {
                     if (entry.Value.isdownloading)
@@ -1242,7 +1242,7 @@ namespace com.soomla.unity
                     }
                     else
                     {
-                        GUI.DrawTexture(buy_button_rect, BClicked == entry.Value.id ? interface2 : unpressedbuy);
+                        GUI.DrawTexture(buy_button_rect, BClicked == entry.Value.id ? pressedbuy : unpressedbuy);
                         if (entry.Value.Demo)
                         {
                             GUI.DrawTexture(new Rect(buy_button_rect.x + buy_button_rect.width + 2, buy_button_rect.y, buy_button_rect.width, buy_button_rect.height), DBClicked == entry.Value.id ? demo_pressed : demo_unpressed);
@@ -1252,17 +1252,17 @@ namespace com.soomla.unity
                 #endregion
                 GUI.skin = null;
                 GUI.skin.label.alignment = IsArabic ? TextAnchor.UpperRight : TextAnchor.UpperLeft;
-                scaleY = AfterDetails && row > selectedrow ? ExtraHeight + (pos.y + (vpadding + 5) + (row * whitecontainer.height)) : pos.y + (vpadding + 5) + (row * whitecontainer.height);
+                drawY = AfterDetails && row > selectedrow ? ExtraHeight + (pos.y + (vpadding + 5) + (row * whitecontainer.height)) : pos.y + (vpadding + 5) + (row * whitecontainer.height);
                 GUI.skin.label.font = IsArabic ? ArabicNameFont : NameFont;
-                GUI.color = c;
+                GUI.color = nameColor;
                 ArabicWidth = 10;
-                GUI.Label(new Rect(pos.x + hpadding + 10 + (cover.width * 2 / 5) + (col * (whitecontainer.width)), scaleY, whitecontainer.width - (cover.width * 2 / 5) - (hpadding * 2) - 35, whitebg.height - (vpadding * 2)), IsArabic ? FormatString(ArabicFixer.Fix(entry.Value.Aname), ArabicWidth) : (entry.Value.name));
+                GUI.Label(new Rect(pos.x + hpadding + 10 + (cover.width * 2 / 5) + (col * (whitecontainer.width)), drawY, whitecontainer.width - (cover.width * 2 / 5) - (hpadding * 2) - 35, whitebg.height - (vpadding * 2)), IsArabic ? FormatString(ArabicFixer.Fix(entry.Value.Aname), ArabicWidth) : (entry.Value.name));
                 GUI.skin.label.font = (IsArabic) ? ArabicFont : font;
                 GUI.color = backupColor;
-                Rect Rec = new Rect(pos.x + hpadding + 10 + (cover.width * 2 / 5) + (col * (whitecontainer.width)), scaleY + 40, whitecontainer.width - (cover.width * 2 / 5) - (hpadding * 2) - 35, whitebg.height - (vpadding * 2));
+                Rect descriptionRect = new Rect(pos.x + hpadding + 10 + (cover.width * 2 / 5) + (col * (whitecontainer.width)), drawY + 40, whitecontainer.width - (cover.width * 2 / 5) - (hpadding * 2) - 35, whitebg.height - (vpadding * 2));
                 GUI.skin.label.wordWrap = IsArabic ? false : true;
                 ArabicWidth = 15;
-                GUI.Label(Rec, "\n" + (IsArabic ? FormatString(ArabicFixer.Fix(entry.Value.Adescription), ArabicWidth) : entry.Value.description));
+                GUI.Label(descriptionRect, "\n" + (IsArabic ? FormatString(ArabicFixer.Fix(entry.Value.Adescription), ArabicWidth) : entry.Value.description));
                 if (col < 2)
                     col++;
                 else
@@ -1272,12 +1272,12 @@ namespace com.soomla.unity
                         string str = string.Empty;
                         Book b = books[clickedbook];
                         Texture2D cover2 = b.Cover == null ? (Texture2D)Resources.Load("covers/garnebex" + (IsArabic ? "_AR" : string.Empty)) : books[clickedbook].Cover;
-                        scaleY = pos.y + (vpadding) + ((row + 1) * ((Texture2D)Resources.Load("Store/ClickedBookBG1")).height);
-                        GUI.DrawTexture(new Rect(pos.x + hpadding, scaleY, cover2.width / 1.5f, cover2.height / 1.5f), cover2);
+                        drawY = pos.y + (vpadding) + ((row + 1) * ((Texture2D)Resources.Load("Store/ClickedBookBG1")).height);
+                        GUI.DrawTexture(new Rect(pos.x + hpadding, drawY, cover2.width / 1.5f, cover2.height / 1.5f), cover2);
                         GUI.skin.label.font = IsArabic ? ArabicNameFont : NameFont;
-                        GUI.color = c;
-                        string aname = IsArabic ? ArabicFixer.Fix(b.Aname) : b.name;
-                        GUI.Label(new Rect(pos.x + cover2.width - 50, scaleY, fullresvector.x - (cover2.width) - (hpadding * 2) - 100, DetailsHeight), aname);
+                        GUI.color = nameColor;
+                        string displayName = IsArabic ? ArabicFixer.Fix(b.Aname) : b.name;
+                        GUI.Label(new Rect(pos.x + cover2.width - 50, drawY, fullresvector.x - (cover2.width) - (hpadding * 2) - 100, DetailsHeight), displayName);
                         GUI.skin.label.font = (IsArabic) ? ArabicFont : font;
                         GUI.color = backupColor;
                         ArabicWidth = 60;
@@ -1288,12 +1288,12 @@ namespace com.soomla.unity
                         str += '\n' + (IsArabic ? ArabicFixer.Fix("السن: " + b.Age) : ("Age: " + b.Age));
                         if (b.HasSound || b.Animated || b.Interactive)
                         {
-                            this.s = IsArabic ? "خصائص: " : "Features: ";
-                            this.s += b.HasSound ? (IsArabic ? "اصوات," : "Narration,") : string.Empty;
-                            this.s += b.Animated ? (IsArabic ? "صور متحركه," : "Animation,") : string.Empty;
-                            this.s += b.Interactive ? (IsArabic ? "تفاعليه" : "Interactive") : string.Empty;
+                            this.featuresText = IsArabic ? "خصائص: " : "Features: ";
+                            this.featuresText += b.HasSound ? (IsArabic ? "اصوات," : "Narration,") : string.Empty;
+                            this.featuresText += b.Animated ? (IsArabic ? "صور متحركه," : "Animation,") : string.Empty;
+                            this.featuresText += b.Interactive ? (IsArabic ? "تفاعليه" : "Interactive") : string.Empty;
                         }
-                        str += '\n' + (IsArabic ? ArabicFixer.Fix(this.s) : (this.s));
+                        str += '\n' + (IsArabic ? ArabicFixer.Fix(this.featuresText) : (this.featuresText));
                         ArrayList authors = IsArabic ? b.Aauthors : b.authors;
                         string authortemp = string.Empty;
                         for (int i = 0; i < authors.Count; i++)
@@ -1302,9 +1302,9 @@ namespace com.soomla.unity
                         }
                         str += '\n' + (IsArabic ? (ArabicFixer.Fix("تأليف:") + '\n' + ArabicFixer.Fix(authortemp)) : ("Authors:\n" + authortemp));
                         GUI.color = new Color(30f / 255, 30f / 255, 30f / 255);
-                        if (GUI.skin.GetStyle("label").CalcSize(new GUIContent(str)).y + (GUI.skin.GetStyle("label").CalcSize(new GUIContent(aname)).y) > DetailsHeight)
-                            DetailsHeight = GUI.skin.GetStyle("label").CalcSize(new GUIContent(str)).y + (GUI.skin.GetStyle("label").CalcSize(new GUIContent(aname)).y) + 20;
-                        GUI.Label(new Rect((IsArabic ? 0 : pos.x) + cover2.width - 50, scaleY, fullresvector.x - (cover2.width) - (hpadding * 2) - 100, DetailsHeight), '\n' + str + '\n');
+                        if (GUI.skin.GetStyle("label").CalcSize(new GUIContent(str)).y + (GUI.skin.GetStyle("label").CalcSize(new GUIContent(displayName)).y) > DetailsHeight)
+                            DetailsHeight = GUI.skin.GetStyle("label").CalcSize(new GUIContent(str)).y + (GUI.skin.GetStyle("label").CalcSize(new GUIContent(displayName)).y) + 20;
+                        GUI.Label(new Rect((IsArabic ? 0 : pos.x) + cover2.width - 50, drawY, fullresvector.x - (cover2.width) - (hpadding * 2) - 100, DetailsHeight), '\n' + str + '\n');
                         GUI.color = backupColor;
                         AfterDetails = true;
                     }
@@ -1317,11 +1317,11 @@ namespace com.soomla.unity
                 string str = string.Empty;
                 Book b = books[clickedbook];
                 Texture2D cover2 = b.Cover == null ? (Texture2D)Resources.Load("covers/garnebex" + (IsArabic ? "_AR" : string.Empty)) : books[clickedbook].Cover;
-                scaleY = pos.y + (vpadding) + ((row + 1) * ((Texture2D)Resources.Load("Store/ClickedBookBG1")).height);
-                GUI.DrawTexture(new Rect(pos.x + hpadding, scaleY, cover2.width / 1.5f, cover2.height / 1.5f), cover2);
+                drawY = pos.y + (vpadding) + ((row + 1) * ((Texture2D)Resources.Load("Store/ClickedBookBG1")).height);
+                GUI.DrawTexture(new Rect(pos.x + hpadding, drawY, cover2.width / 1.5f, cover2.height / 1.5f), cover2);
                 GUI.skin.label.font = IsArabic ? ArabicNameFont : NameFont;
-                GUI.color = c;
-                GUI.Label(new Rect(pos.x + cover2.width, scaleY, fullresvector.x - (cover2.width) - (hpadding * 2) - 100, DetailsHeight), IsArabic ? ArabicFixer.Fix(b.Aname) : b.name);
+                GUI.color = nameColor;
+                GUI.Label(new Rect(pos.x + cover2.width, drawY, fullresvector.x - (cover2.width) - (hpadding * 2) - 100, DetailsHeight), IsArabic ? ArabicFixer.Fix(b.Aname) : b.name);
                 GUI.skin.label.font = (IsArabic) ? ArabicFont : font;
                 GUI.color = backupColor;
                 ArabicWidth = 60;
@@ -1332,12 +1332,12 @@ namespace com.soomla.unity
                 str += '\n' + (IsArabic ? ArabicFixer.Fix("السن: " + b.Age) : ("Age: " + b.Age));
                 if (b.HasSound || b.Animated || b.Interactive)
                 {
-                    this.s = IsArabic ? "خصائص: " : "Features: ";
-                    this.s += b.HasSound ? (IsArabic ? "اصوات," : "Narration,") : string.Empty;
-                    this.s += b.Animated ? (IsArabic ? "صور متحركه," : "Animation,") : string.Empty;
-                    this.s += b.Interactive ? (IsArabic ? "تفاعليه" : "Interactive") : string.Empty;
+                    this.featuresText = IsArabic ? "خصائص: " : "Features: ";
+                    this.featuresText += b.HasSound ? (IsArabic ? "اصوات," : "Narration,") : string.Empty;
+                    this.featuresText += b.Animated ? (IsArabic ? "صور متحركه," : "Animation,") : string.Empty;
+                    this.featuresText += b.Interactive ? (IsArabic ? "تفاعليه" : "Interactive") : string.Empty;
                 }
-                str += '\n' + (IsArabic ? ArabicFixer.Fix(this.s) : (this.s));
+                str += '\n' + (IsArabic ? ArabicFixer.Fix(this.featuresText) : (this.featuresText));
                 ArrayList authors = IsArabic ? b.Aauthors : b.authors;
                 string authortemp = string.Empty;
                 for (int i = 0; i < authors.Count; i++)
@@ -1348,7 +1348,7 @@ namespace com.soomla.unity
                 GUI.color = new Color(30f / 255, 30f / 255, 30f / 255);
                 if (GUI.skin.GetStyle("label").CalcSize(new GUIContent(str)).y > DetailsHeight)
                     DetailsHeight = GUI.skin.GetStyle("label").CalcSize(new GUIContent(str)).y + 5;
-                GUI.Label(new Rect((IsArabic ? 0 : pos.x) + cover2.width - 50, scaleY, fullresvector.x - (cover2.width) - (hpadding * 2) - 100, DetailsHeight), '\n' + str + '\n');
+                GUI.Label(new Rect((IsArabic ? 0 : pos.x) + cover2.width - 50, drawY, fullresvector.x - (cover2.width) - (hpadding * 2) - 100, DetailsHeight), '\n' + str + '\n');
                 GUI.color = backupColor;
             }
             GUI.EndScrollView();
@@ -1383,10 +1383,10 @@ namespace com.soomla.unity
                 GUI.skin.label.fontSize = backupfontsize;
                 GUI.color = backupColor;
                 GUI.skin = customGUISkin;
-                Texture2D okose = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
-                GUI.DrawTexture(new Rect((resvector.x / 3) + (enterCode.width / 4), (266 + (enterCode.height * 4 / 7)), okose.width, okose.height), okose, ScaleMode.StretchToFill);
+                Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
+                GUI.DrawTexture(new Rect((resvector.x / 3) + (enterCode.width / 4), (266 + (enterCode.height * 4 / 7)), ok.width, ok.height), ok, ScaleMode.StretchToFill);
                 Texture2D cancelatlast = IsArabic ? (Texture2D)Resources.Load("popups/cancel_Ar") : (Texture2D)Resources.Load("popups/cancel");
-                GUI.DrawTexture(new Rect((resvector.x / 3) + (enterCode.width / 4) + (okose.width + 10), (resvector.y / 3) + (enterCode.height * 4 / 7), cancelatlast.width, cancelatlast.height), cancelatlast, ScaleMode.StretchToFill);
+                GUI.DrawTexture(new Rect((resvector.x / 3) + (enterCode.width / 4) + (ok.width + 10), (resvector.y / 3) + (enterCode.height * 4 / 7), cancelatlast.width, cancelatlast.height), cancelatlast, ScaleMode.StretchToFill);
                 GUI.color = backupColor;
                 GUI.skin = null;
             }
@@ -1398,12 +1398,12 @@ namespace com.soomla.unity
                 GUI.DrawTexture(new Rect(0, 0, fullresvector.x, fullresvector.y), (Texture2D)Resources.Load("popups/semitransparent"));
                 Texture2D er = IsArabic ? (Texture2D)Resources.Load("popups/discountcode/wrongCode_Ar") : (Texture2D)Resources.Load("popups/discountcode/wrongCode");
                 GUI.DrawTexture(new Rect(resvector.x / 3, resvector.y / 3, er.width, er.height), er);
-                Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/retry_Ar") : (Texture2D)Resources.Load("popups/retry");
-                if (GUI.Button(new Rect((resvector.x / 3) + (er.width / 4), (resvector.y / 3) + (er.height * 4 / 7), ok.width, ok.height), ok))
+                Texture2D tryagain = IsArabic ? (Texture2D)Resources.Load("popups/retry_Ar") : (Texture2D)Resources.Load("popups/retry");
+                if (GUI.Button(new Rect((resvector.x / 3) + (er.width / 4), (resvector.y / 3) + (er.height * 4 / 7), tryagain.width, tryagain.height), tryagain))
                 {
                 }
                 Texture2D cancel = IsArabic ? (Texture2D)Resources.Load("popups/cancel_Ar") : (Texture2D)Resources.Load("popups/cancel");
-                if (GUI.Button(new Rect((resvector.x / 3) + (er.width / 4) + ok.width + 10, (resvector.y / 3) + (er.height * 4 / 7), cancel.width, cancel.height), cancel))
+                if (GUI.Button(new Rect((resvector.x / 3) + (er.width / 4) + tryagain.width + 10, (resvector.y / 3) + (er.height * 4 / 7), cancel.width, cancel.height), cancel))
                 {
                 }
             }
@@ -1415,8 +1415,8 @@ namespace com.soomla.unity
                 GUI.DrawTexture(new Rect(0, 0, fullresvector.x, fullresvector.y), (Texture2D)Resources.Load("popups/semitransparent"));
                 Texture2D saved = IsArabic ? (Texture2D)Resources.Load("popups/discountcode/codeActivated_Ar") : (Texture2D)Resources.Load("popups/discountcode/codeActivated");
                 GUI.DrawTexture(new Rect(resvector.x / 3, resvector.y / 3, saved.width, saved.height), saved);
-                Texture2D cancel = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
-                if (GUI.Button(new Rect((resvector.x / 3) + (saved.width / 3), (resvector.y / 3) + (saved.height * 4 / 7), cancel.width, cancel.height), cancel))
+                Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
+                if (GUI.Button(new Rect((resvector.x / 3) + (saved.width / 3), (resvector.y / 3) + (saved.height * 4 / 7), ok.width, ok.height), ok))
                 {
                 }
             }
@@ -1441,12 +1441,12 @@ namespace com.soomla.unity
                 GUI.DrawTexture(new Rect(0, 0, fullresvector.x, fullresvector.y), (Texture2D)Resources.Load("popups/semitransparent"));
                 Texture2D dataMobile = IsArabic ? (Texture2D)Resources.Load("popups/dataMobile_Ar") : (Texture2D)Resources.Load("popups/dataMobile");
                 GUI.DrawTexture(new Rect(resvector.x / 3, resvector.y / 3, dataMobile.width, dataMobile.height), dataMobile);
-                Texture2D okose = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
-                if (GUI.Button(new Rect((resvector.x / 3) + (dataMobile.width / 4), (resvector.y / 3) + (dataMobile.height * 4 / 7), okose.width, okose.height), okose))
+                Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
+                if (GUI.Button(new Rect((resvector.x / 3) + (dataMobile.width / 4), (resvector.y / 3) + (dataMobile.height * 4 / 7), ok.width, ok.height), ok))
                 {
                 }
                 Texture2D cancel = IsArabic ? (Texture2D)Resources.Load("popups/cancel_Ar") : (Texture2D)Resources.Load("popups/cancel");
-                if (GUI.Button(new Rect((resvector.x / 3) + (dataMobile.width / 4) + okose.width + 10, (resvector.y / 3) + (dataMobile.height * 4 / 7), cancel.width, cancel.height), cancel))
+                if (GUI.Button(new Rect((resvector.x / 3) + (dataMobile.width / 4) + ok.width + 10, (resvector.y / 3) + (dataMobile.height * 4 / 7), cancel.width, cancel.height), cancel))
                 {
                 }
             }
@@ -1475,12 +1475,12 @@ namespace com.soomla.unity
                 GUI.DrawTexture(new Rect(0, 0, fullresvector.x, fullresvector.y), (Texture2D)Resources.Load("popups/semitransparent"));
                 Texture2D buycoins = IsArabic ? (Texture2D)Resources.Load("popups/buycoins_Ar") : (Texture2D)Resources.Load("popups/buycoins");
                 GUI.DrawTexture(new Rect(resvector.x / 3, resvector.y / 3, buycoins.width, buycoins.height), buycoins);
-                Texture2D okose = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
-                if (GUI.Button(new Rect((resvector.x / 3) + (buycoins.width / 4), (resvector.y / 3) + (buycoins.height * 4 / 7), okose.width, okose.height), okose))
+                Texture2D ok = IsArabic ? (Texture2D)Resources.Load("popups/ok_Ar") : (Texture2D)Resources.Load("popups/ok");
+                if (GUI.Button(new Rect((resvector.x / 3) + (buycoins.width / 4), (resvector.y / 3) + (buycoins.height * 4 / 7), ok.width, ok.height), ok))
                 {
                 }
                 Texture2D cancelatlast = IsArabic ? (Texture2D)Resources.Load("popups/cancel_Ar") : (Texture2D)Resources.Load("popups/cancel");
-                if (GUI.Button(new Rect((resvector.x / 3) + (buycoins.width / 4) + okose.width + 10, (resvector.y / 3) + (buycoins.height * 4 / 7), cancelatlast.width, cancelatlast.height), cancelatlast))
+                if (GUI.Button(new Rect((resvector.x / 3) + (buycoins.width / 4) + ok.width + 10, (resvector.y / 3) + (buycoins.height * 4 / 7), cancelatlast.width, cancelatlast.height), cancelatlast))
                 {
                 }
             }
@@ -1569,7 +1569,6 @@ namespace com.soomla.unity
         private string FormatString(string text, float lineLength)
         {
             Rect rect = ResizeGUI(new Rect(0, 0, lineLength, 0));
-            float fLineLength = lineLength;
             string[] words = text.Split(' ');
             string tempStr = string.Empty;
             GUIText gText = GameObject.FindGameObjectWithTag("holder").GetComponent<GUIText>();
@@ -1587,8 +1586,8 @@ namespace com.soomla.unity
                     tempStr = tempStr + " " + word;
                     gText.text = tempStr;
                 }
-                Rect mytest = gText.GetScreenRect();
-                if (mytest.width > fLineLength)
+                Rect textRect = gText.GetScreenRect();
+                if (textRect.width > lineLength)
                 {
                     tempStr = tempStr.Substring(0, tempStr.Length - word.Length);
                     tempStr = tempStr + "\n" + word;
@@ -1619,10 +1618,10 @@ namespace com.soomla.unity
         }
         private Rect ResizeGUI(Rect _rect)
         {
-            float FinalWidth = (_rect.width / 1280) * Screen.width;
-            float FinalHeight = (_rect.height / 800) * Screen.height;
-            float FinalX = (_rect.x / 1280) * Screen.width;
-            float FinalY = (_rect.y / 800) * Screen.height;
+            float FinalWidth = (_rect.width / fullresvector.x) * Screen.width;
+            float FinalHeight = (_rect.height / fullresvector.y) * Screen.height;
+            float FinalX = (_rect.x / fullresvector.x) * Screen.width;
+            float FinalY = (_rect.y / fullresvector.y) * Screen.height;
             return new Rect(FinalX, FinalY, FinalWidth, FinalHeight);
         }
         #endregion
@@ -1655,8 +1654,8 @@ namespace com.soomla.unity
         }
 
         /*ENUM Status indicates in what state of the this script.
-         * ISSTORE:                Indicates if the store is opened: if its opened then he is in the book store and can change books.
-         * PACKAGESSTORE:        indicates if the coin store is opened: if it is opened then the store is a full-screen appears.
+         * IsStore:                Indicates if the store is opened: if its opened then he is in the book store and can change books.
+         * IsCoinPage:        indicates if the coin store is opened: if it is opened then the store is a full-screen appears.
          * */
         public enum Status
         {
