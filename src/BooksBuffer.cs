@@ -10,5 +10,5 @@ using System.Xml.Serialization;
 	public static class BooksBuffer
 {
 		[SerializeField]
-		public static Dictionary<string,com.soomla.unity.Book> ownedbooks = new Dictionary<string, com.soomla.unity.Book>();
+		public static Dictionary<string,com.soomla.unity.Book> books = new Dictionary<string, com.soomla.unity.Book>();
 }

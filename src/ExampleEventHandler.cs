@@ -16,7 +16,7 @@ public class ExampleEventHandler
 	public void onItemPurchased(PurchasableVirtualItem pvi)
 	{
 		Book b;
-		if (!BooksBuffer.ownedbooks.TryGetValue(pvi.ItemId, out b))
+		if (!BooksBuffer.books.TryGetValue(pvi.ItemId, out b))
 			return;
 		if (!OwnedBooks.ownedbooks.Exists(o => o.id == b.id))
 			OwnedBooks.ownedbooks.Add(b);

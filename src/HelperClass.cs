@@ -30,7 +30,7 @@ public static class HelperClass
 	}
 
 	// Replaces the in-memory lists with the saved ones; a missing file leaves its list as it is.
-	public static void DeSerializeOwedBooks()
+	public static void DeserializeOwnedBooks()
 	{
 		OwnedBooksMemento books = Load<OwnedBooksMemento>(Application.persistentDataPath + "/" + PlayerPrefs.GetString("OwnedBooksFileName"));
 		if (books != null)

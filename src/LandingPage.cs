@@ -139,7 +139,7 @@ public class LandingPage : MonoBehaviour
 		Screen.autorotateToPortraitUpsideDown=false;
 		}
 		//deserialize the owned books saved file;
-		HelperClass.DeSerializeOwedBooks();	
+		HelperClass.DeserializeOwnedBooks();	
 		if(PlayerPrefs.GetString("AppUpdated")!="true")
 		{
 			StartCoroutine(UpdateApp());

@@ -48,7 +48,7 @@ public static class Harness
 		Application.persistentDataPath = DataPath;
 		OwnedBooks.ownedbooks.Clear();
 		OwnedDiscount.owneddiscounts.Clear();
-		BooksBuffer.ownedbooks.Clear();
+		BooksBuffer.books.Clear();
 		LandingPage._NoBooksError = false;
 		LandingPage.drag = false;
 		StoreLoader.DemoMode = false;

@@ -20,7 +20,6 @@ namespace com.soomla.unity
 		/// </summary>
 		public static List<VirtualGood> Goodslist;
 		
-		VirtualGood[] GoodsArray = null;
 		
 		/// <summary>
 		/// Also overwritten by each constructor; an empty books list gives an empty General
@@ -31,7 +30,7 @@ namespace com.soomla.unity
 		/// <summary>
 		/// Passed in by the caller and returned unchanged by GetVersion.
 		/// </summary>
-		int asssetversion;
+		int assetVersion;
 		List<string> item_ids;
 		/// <summary>
 		/// Initializes a new instance of the <see cref="com.soomla.unity.GarnebexStoreAssets"/> class,
@@ -39,7 +38,7 @@ namespace com.soomla.unity
 		/// </summary>
 		public GarnebexStoreAssets(List<Book> books,int version)
 		{
-			asssetversion = version;
+			assetVersion = version;
 			Goodslist = new List<VirtualGood>();
 			item_ids = new List<string>();
 			foreach(Book singlebook in books)
@@ -74,7 +73,7 @@ namespace com.soomla.unity
 		/// Bought once with real money and kept; "no_ads" is both its item id and market product
 		/// id, at 1.99.
 		/// </summary>
-		public static NonConsumableItem NO_ADDS_NONCONS = new NonConsumableItem(
+		public static NonConsumableItem NO_ADS_NONCONS = new NonConsumableItem(
 			"No Ads", 										// name
 			"purchase of MANAGED item.", 						// description
 			"no_ads",    										// item id
@@ -135,7 +134,7 @@ namespace com.soomla.unity
 
 		public int GetVersion ()
 		{
-			return this.asssetversion;
+			return this.assetVersion;
 		}
 
 		public VirtualCurrency[] GetCurrencies ()
@@ -158,13 +157,12 @@ namespace com.soomla.unity
 		public VirtualGood[] GetGoods ()
 		{
 			// Builds a fresh array from the static Goodslist on every call.
-			GoodsArray = Goodslist.ToArray();
-			return GoodsArray;
+			return Goodslist.ToArray();
 		}
 
 		public NonConsumableItem[] GetNonConsumableItems ()
 		{
-			return new NonConsumableItem[] {NO_ADDS_NONCONS};
+			return new NonConsumableItem[] {NO_ADS_NONCONS};
 		}
 
 	

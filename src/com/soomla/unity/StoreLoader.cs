@@ -447,7 +447,7 @@ namespace com.soomla.unity
         private IEnumerator InitStore()
         {
 
-            HelperClass.DeSerializeOwedBooks();
+            HelperClass.DeserializeOwnedBooks();
             msgtype = MsgTypes.none;
             IsMessage = false;
             string xmlPath = Application.persistentDataPath + "/Garnebex/TitleList1.xml";
@@ -491,7 +491,7 @@ namespace com.soomla.unity
 
         private IEnumerator BuyBook(Book b)
         {
-            if (!BooksBuffer.ownedbooks.ContainsKey(b.item_id)) BooksBuffer.ownedbooks.Add(b.item_id, b);
+            if (!BooksBuffer.books.ContainsKey(b.item_id)) BooksBuffer.books.Add(b.item_id, b);
             try
             {
                 if (!b.Demo)
@@ -845,7 +845,7 @@ namespace com.soomla.unity
             handler = new ExampleEventHandler();
             ExampleLocalStoreInfo.Init();
             StoreOpening();
-            HelperClass.DeSerializeOwedBooks();
+            HelperClass.DeserializeOwnedBooks();
             yield return StartCoroutine(DownloadTexture());
             if (!isrestore)
                 yield return StartCoroutine(CheckDownloading());
