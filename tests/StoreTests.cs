@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
-using UnityArabicSupport;
+using ArabicSupport;
 using com.soomla.unity;
 using Xunit;
 

@@ -1,10 +1,10 @@
-// Stand-in for the UnityArabicSupport library: ArabicFixer.Fix shapes Arabic letters into their
+// Stand-in for the ArabicSupport library: ArabicFixer.Fix shapes Arabic letters into their
 // contextual presentation forms (Unicode Arabic Presentation Forms-B) with lam-alef ligatures, and
 // reverses the Arabic runs of each line for left-to-right drawing (Latin and number runs keep their order).
 using System.Collections.Generic;
 using System.Text;
 
-namespace UnityArabicSupport
+namespace ArabicSupport
 {
 	public class ArabicFixer
 	{

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using UnityArabicSupport;
+using ArabicSupport;
 
 namespace com.soomla.unity
 {

@@ -7,7 +7,7 @@ using System.IO;
 using System;
 using System.Text;
 using JsonFx.Json;
-using UnityArabicSupport;
+using ArabicSupport;
 
 namespace com.soomla.unity
 {
